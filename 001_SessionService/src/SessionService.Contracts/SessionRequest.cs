@@ -1,0 +1,14 @@
+using MessagePack;
+using System;
+
+namespace SessionService.Contracts
+{
+    [MessagePackObject]
+    public class SessionRequest
+    {
+        [Key(0)] public Guid SessionId { get; set; }
+        [Key(1)] public Guid AccountId { get; set; }
+        [Key(2)] public DateTime Time { get; set; }
+        [Key(3)] public string IpAddress { get; set; }
+    }
+}

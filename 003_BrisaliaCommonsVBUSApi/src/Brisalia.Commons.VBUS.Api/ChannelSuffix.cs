@@ -1,0 +1,12 @@
+namespace Brisalia.Commons.VBUS.Api
+{
+    public class ChannelSuffix
+    {
+        public ChannelSuffix(string suffix)
+        {
+            Suffix = suffix;
+        }
+
+        public string Suffix { get; }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Brisalia.Commons.VBUS.Api
+{
+    using System;
+
+    /// <summary>
+    /// This attribute sets the HoldMessagesForLateSubscriber flag
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Interface)]
+    public class VBusStickyAttribute : Attribute
+    {
+        public VBusStickyAttribute()
+        {
+        }
+    }
+}

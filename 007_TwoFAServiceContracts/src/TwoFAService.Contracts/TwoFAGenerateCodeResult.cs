@@ -1,0 +1,11 @@
+using MessagePack;
+
+namespace TwoFAService.Contracts
+{
+    [MessagePackObject]
+    public class TwoFAGenerateCodeResult
+    {
+        [Key(0)]
+        public int VerificationCode { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Brisalia.Auth.Contracts 
+{
+    public enum PrintTypes
+    {
+        NotAllowed = 0,
+        LowResolutionOnly = 1,
+        HighResolution = 2,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Brisalia.Auth.Contracts
+{
+    public class Feedback
+    {
+        public string Body { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Brisalia.Auth.Contracts
+{
+    public class Setting
+    {
+        public string Key   { get; set; }
+
+        public string Value { get; set; }
+    }
+}

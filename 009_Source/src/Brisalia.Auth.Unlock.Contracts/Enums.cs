@@ -1,0 +1,11 @@
+namespace Brisalia.Auth.Contracts.v3
+{
+    public enum ApiLevel
+    {
+        LocalAuthenticationAndAuthorization,
+
+        RemoteAuthenticationAndAuthorization,
+
+        RemoteAuthenticationAndLocalAuthorization,
+    }
+}

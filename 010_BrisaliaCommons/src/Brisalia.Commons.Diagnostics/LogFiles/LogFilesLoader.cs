@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace Brisalia.Commons.Diagnostics
+{
+    public class LogFilesLoader
+    {
+        private readonly ILogLibraryUtils _logLibraryUtils;
+
+        public LogFilesLoader(ILogLibraryUtils logLibraryUtils)
+        {
+            _logLibraryUtils = logLibraryUtils;
+        }
+
+        public IEnumerable<string> GetGroupNames(IEnumerable<string> includedLogGroups)
+        {
+            return LoadGroupNames().Intersect(includedLogGroups);
+        }
+
+        private IEnumerable<String> LoadGroupNames()
+        {
+            var groups = new HashSet<string>();
+            var path = _logLibraryUtils.GetFolderPath();
+            foreach (var filePath in Directory.GetFiles(path).Where(x => Path.GetExtension(x) == ".log").ToArray())
+            {
+                var fileName = Path.GetFileNameWithoutExtension(filePath);
+                var dashIndex = fileName.LastIndexOf('-');
+                if (dashIndex != -1)
+                {
+                    var group = fileName.Substring(0, dashIndex);
+                    groups.Add(group);
+                }
+            }
+
+            return groups;
+        }
+
+        public String GetFilePathFromGroup(string groupName)
+        {
+            var filePath = Directory.GetFiles(_logLibraryUtils.GetFolderPath())
+                .LastOrDefault(x => Path.GetFileName(x).StartsWith(groupName) && Path.GetExtension(x) == ".log");
+            return filePath;
+        }
+    }
+}

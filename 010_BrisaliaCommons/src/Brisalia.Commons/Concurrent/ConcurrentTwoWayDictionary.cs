@@ -1,0 +1,46 @@
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+
+namespace Brisalia.Commons.Concurrent
+{
+	public class ConcurrentTwoWayDictionary<TKey, TValue> : IConcurrentTwoWayDictionary<TKey, TValue>
+	{
+		public bool TryAdd(TKey key, TValue value)
+		{
+			return _dict.TryAdd(key, value) && _dictR.TryAdd(value, key);
+		}
+
+		public TValue AddOrUpdate(TKey key, TValue value)
+		{
+			if (_dict.TryGetValue(key, out TValue existingValue))
+			{
+				_dictR.TryRemove(existingValue, out TKey _);
+			}
+			_dictR.AddOrUpdate(value, key, (k, v) => key);
+			return _dict.AddOrUpdate(key, value, (k, v) => value);
+		}
+
+		public bool TryRemoveByKey(TKey key)
+		{
+			return _dict.TryRemove(key, out TValue value) && _dictR.TryRemove(value, out TKey _);
+		}
+
+		public bool TryRemoveByValue(TValue value)
+		{
+			return _dictR.TryRemove(value, out TKey key) && _dict.TryRemove(key, out TValue _);
+		}
+
+		public bool TryGetValueByKey(TKey key, out TValue value)
+		{
+			return _dict.TryGetValue(key, out value);
+		}
+
+		public bool TryGetKeyByValue(TValue value, out TKey key)
+		{
+			return _dictR.TryGetValue(value, out key);
+		}
+
+		private readonly ConcurrentDictionary<TKey, TValue> _dict = new ConcurrentDictionary<TKey, TValue>();
+		private readonly ConcurrentDictionary<TValue, TKey> _dictR = new ConcurrentDictionary<TValue, TKey>();
+	}
+}

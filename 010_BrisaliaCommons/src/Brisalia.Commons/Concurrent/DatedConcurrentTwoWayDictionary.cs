@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+
+namespace Brisalia.Commons.Concurrent
+{
+	public class DatedConcurrentTwoWayDictionary<TKey, TValue> : IConcurrentTwoWayDictionary<TKey, TValue>
+	{
+		public bool TryAdd(TKey key, TValue value)
+		{
+			return _dict.TryAdd(key, value) && _dictR.TryAdd(value, key) && _dated.TryAdd(key, DateTime.UtcNow);
+		}
+
+		public TValue AddOrUpdate(TKey key, TValue value)
+		{
+			if (_dict.TryGetValue(key, out TValue existingValue))
+			{
+				_dictR.TryRemove(existingValue, out TKey _);
+			}
+			_dated.AddOrUpdate(key, DateTime.UtcNow, (k, v) => DateTime.UtcNow);
+			_dictR.AddOrUpdate(value, key, (k, v) => key);
+			return _dict.AddOrUpdate(key, value, (k, v) => value);
+		}
+
+		public bool TryRemoveByKey(TKey key)
+		{
+			return _dict.TryRemove(key, out TValue value) && _dictR.TryRemove(value, out TKey _) && _dated.TryRemove(key, out DateTime _);
+		}
+
+		public bool TryRemoveByValue(TValue value)
+		{
+			return _dictR.TryRemove(value, out TKey key) && _dict.TryRemove(key, out TValue _) && _dated.TryRemove(key, out DateTime _);
+		}
+
+		public bool TryGetValueByKey(TKey key, out TValue value)
+		{
+			return _dict.TryGetValue(key, out value);
+		}
+
+		public bool TryGetKeyByValue(TValue value, out TKey key)
+		{
+			return _dictR.TryGetValue(value, out key);
+		}
+
+		public void Clean(TimeSpan olderThen)
+		{
+			foreach (var _occasion in _dated)
+			{
+				if (DateTime.UtcNow - _occasion.Value > olderThen)
+				{
+					TryRemoveByKey(_occasion.Key);
+				}
+			}
+		}
+
+		private readonly ConcurrentDictionary<TKey, TValue> _dict = new ConcurrentDictionary<TKey, TValue>();
+		private readonly ConcurrentDictionary<TKey, DateTime> _dated = new ConcurrentDictionary<TKey, DateTime>();
+		private readonly ConcurrentDictionary<TValue, TKey> _dictR = new ConcurrentDictionary<TValue, TKey>();
+	}
+}

@@ -1,0 +1,5 @@
+using Brisalia.Commons.SteadyClock;
+
+namespace Brisalia.Commons.Cache
+{
+}

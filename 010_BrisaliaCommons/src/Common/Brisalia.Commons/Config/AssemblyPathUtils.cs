@@ -1,0 +1,13 @@
+using System.IO;
+using System.Reflection;
+
+namespace Brisalia.Commons.Config;
+
+public static class AssemblyPathUtils
+{
+    public static string MakeRelativePath(this Assembly assembly, string relativePath)
+        => Path.Combine(Path.GetDirectoryName(new System.Uri(assembly.Location).GetComponents(System.UriComponents.Path, System.UriFormat.Unescaped))!, relativePath);
+
+    public static string GetRelativePathToExecutingAssembly(string relativePath)
+        => Assembly.GetExecutingAssembly().MakeRelativePath(relativePath);
+}

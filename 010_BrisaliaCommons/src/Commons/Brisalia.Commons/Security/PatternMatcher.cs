@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Brisalia.Commons.Security
+{
+    public class PatternMatcher
+    {
+        public static bool IsUrlMatch(string pattern, string url)
+        {
+            if (pattern == "*")
+            {
+                return true;
+            }
+
+            var parts = pattern.Split('*');
+            var lastIndex = 0;
+
+            if (parts.Length == 1)
+            {
+                return string.Equals(pattern, url, StringComparison.CurrentCultureIgnoreCase);
+            }
+
+            foreach (var part in parts)
+            {
+                if (part != string.Empty)
+                {
+                    var index = url.IndexOf(part, lastIndex, StringComparison.InvariantCultureIgnoreCase);
+                    var firstCharIndex = url.IndexOf(part[0], lastIndex);
+
+                    if (index == -1 || index != firstCharIndex)
+                    {
+                        return false;
+                    }
+
+                    lastIndex = index + part.Length;
+                }
+            }
+
+            return parts.Last() == string.Empty || lastIndex == url.Length;
+        }
+
+        public static bool IsMethodMatch(string methodPattern, string method)
+        {
+            if (methodPattern == "*")
+            {
+                return true;
+            }
+
+            var parts = methodPattern.Split(',');
+            foreach (var part in parts)
+            {
+                if (string.Compare(part, method, true) == 0)
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        public static bool ContainsMethodAndUrlMatch(List<string> patternList, AuthorizationRequest request)
+        {
+            foreach (var pattern in patternList)
+            {
+                var urlPattern = pattern;
+                if (CheckAndStripHttpMethod(request.HttpMethod, ref urlPattern) && IsUrlMatch(urlPattern, request.Url))
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        private static bool CheckAndStripHttpMethod(string method, ref string urlPattern)
+        {
+            urlPattern = urlPattern.Trim();
+            var closingBracketPos = urlPattern.IndexOf(']', 1);
+            if (!urlPattern.StartsWith("[") || closingBracketPos == -1)
+            {
+                return true;
+            }
+
+            if (urlPattern.StartsWith("[*]"))
+            {
+                urlPattern = urlPattern.Substring(closingBracketPos + 1).Trim();
+                return true;
+            }
+
+            var childPart = urlPattern.Substring(1, closingBracketPos - 1).Split('|');
+            urlPattern = urlPattern.Substring(closingBracketPos + 1).Trim();
+
+            return childPart.Any(m => m.Trim().Equals(method, StringComparison.InvariantCultureIgnoreCase));
+        }
+    }
+}

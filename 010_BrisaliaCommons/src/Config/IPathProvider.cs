@@ -1,0 +1,7 @@
+namespace Brisalia.Commons.Config
+{
+    public interface IPathProvider
+    {
+        string GetAbsolutePath(string relativePath);
+    }
+}

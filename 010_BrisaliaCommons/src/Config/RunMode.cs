@@ -1,0 +1,9 @@
+namespace Brisalia.Commons.Config
+{
+    public enum RunMode
+    {
+        Console,
+        Service,
+        Watchdog
+    }
+}

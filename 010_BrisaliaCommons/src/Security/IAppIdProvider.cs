@@ -1,0 +1,7 @@
+namespace Brisalia.Commons.Security
+{
+    public interface IAppIdProvider
+    {
+        string AppId { get; }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+using System.Net.Http;
+
+namespace Brisalia.Commons.Security
+{
+    public interface IRequestAccountProvider
+    {
+        Guid GetAccountId(HttpRequestMessage httpRequestMessage);
+    }
+}

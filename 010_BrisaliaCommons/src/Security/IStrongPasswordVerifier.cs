@@ -1,0 +1,7 @@
+namespace Brisalia.Commons.Security
+{
+    public interface IStrongPasswordVerifier
+    {
+        bool IsPasswordStrong(string password);
+    }
+}

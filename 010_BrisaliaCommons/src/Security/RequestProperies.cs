@@ -1,0 +1,7 @@
+namespace Brisalia.Commons.Security
+{
+    public static class RequestProperies
+    {
+        public const string AuthenticationTokenKey = "Brisalia_AuthenticationToken";
+    }
+}

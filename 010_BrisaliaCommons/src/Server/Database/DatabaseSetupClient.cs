@@ -1,0 +1,6 @@
+using Brisalia.Commons.Config;
+using Brisalia.Commons.Windows;
+
+namespace Brisalia.Commons.Database
+{
+}

@@ -1,0 +1,8 @@
+namespace Brisalia.Commons.Diagnostics
+{
+    public interface ILogLibraryUtils
+    {
+        string GetFolderPath();
+        void ForceBuffersFlush();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Brisalia.Commons.Web.Contracts
+{
+    public enum AnnotationSharingType
+    {
+        GroupHierarchy,
+        DrmPolicy
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace Brisalia.ppdf.Contracts
+{
+    public class ChallengeContext
+    {
+        [Required]
+        public Guid ClientNonce { get; set; }
+    }
+}

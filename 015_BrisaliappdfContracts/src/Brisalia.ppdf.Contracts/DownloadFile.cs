@@ -1,0 +1,10 @@
+using System.IO;
+
+namespace Brisalia.ppdf.Contracts
+{
+    public class DownloadFile
+    {
+        public Stream File { get; set; }
+        public string FileName { get; set; }
+    }
+}

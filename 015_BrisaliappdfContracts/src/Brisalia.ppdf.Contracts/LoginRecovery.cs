@@ -1,0 +1,7 @@
+namespace Brisalia.ppdf.Contracts
+{
+    public class LoginRecovery
+    {
+        public string Username { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Brisalia.ppdf.Contracts
+{
+    public class OAuthCode
+    {
+        public string Code { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Brisalia.ppdf.Contracts
+{
+    public enum FileFormatType
+    {
+        std = 1,
+        vid,
+        img,
+        aud,
+        nsp,
+        oth
+    }
+}

@@ -1,0 +1,9 @@
+namespace Brisalia.ppdf.Contracts
+{
+    public enum NotificationEntityType
+    {
+        User,
+        Group,
+        StaffUser
+    }
+}

@@ -1,0 +1,8 @@
+namespace Brisalia.ppdf.Contracts
+{
+    public enum NotificationSubType
+    {
+        Email,
+        Api
+    }
+}

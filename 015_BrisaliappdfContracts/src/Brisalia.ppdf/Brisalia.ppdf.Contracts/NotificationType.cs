@@ -1,0 +1,8 @@
+namespace Brisalia.ppdf.Contracts
+{
+    public enum NotificationType
+    {
+        User,
+        StaffUser
+    }
+}

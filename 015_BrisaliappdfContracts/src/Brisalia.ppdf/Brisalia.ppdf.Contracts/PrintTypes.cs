@@ -1,0 +1,9 @@
+namespace Brisalia.ppdf.Contracts
+{
+    public enum PrintTypes
+    {
+        NotAllowed,
+        LowResolutionOnly,
+        HighResolution
+    }
+}

@@ -1,0 +1,10 @@
+namespace Brisalia.ppdf.Contracts
+{
+    public enum ProtectedDownload
+    {
+        NotAllowed,
+        Regular,
+        SSO,
+        Custom
+    }
+}

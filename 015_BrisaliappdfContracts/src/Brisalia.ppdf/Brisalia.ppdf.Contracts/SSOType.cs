@@ -1,0 +1,10 @@
+namespace Brisalia.ppdf.Contracts
+{
+    public enum SSOType
+    {
+        Default,
+        OAuth,
+        None,
+        SAML
+    }
+}

@@ -1,0 +1,7 @@
+namespace Brisalia.ppdf.Contracts
+{
+    public enum WebViewerType
+    {
+        BrisaliaCustom = 2
+    }
+}

@@ -1,0 +1,20 @@
+using NotificationService.Contracts;
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using VBusPInvoke.Api.Attributes;
+using Brisalia.WebViewer.Contracts;
+
+namespace Brisalia.Security.Contracts.VBUS.Api
+{
+    [VBusRequestInterface(IsPrefixable = true)]
+    public interface IAclService
+    {
+        [Action((ushort)GetTargetUsersForDocumentContextActions.GetTargetUsersForDocumentContext)]
+        Task<List<TargetUser>> GetTargetUsersForDocumentContext(TargetUsersRequest request, CancellationToken ct);
+
+        [Action((ushort)global::Brisalia.Security.Contracts.VBUS.Api.GetUsersByIds.GetUsersByIdsName)]
+        Task<List<AnnotatedBy>> GetUsersByIds(Guid accountId, IEnumerable<string> ids);
+    }
+}

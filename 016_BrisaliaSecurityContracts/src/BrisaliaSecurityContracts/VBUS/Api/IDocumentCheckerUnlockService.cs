@@ -1,0 +1,14 @@
+using System.Threading;
+using System.Threading.Tasks;
+using VBusPInvoke.Api.Attributes;
+using Brisalia.Auth.Unlock.Contracts.Structures;
+
+namespace Brisalia.Security.Contracts.VBUS.Api
+{
+    [VBusRequestInterface(IsPrefixable = true)]
+    public interface IDocumentCheckerUnlockService
+    {
+        [Action((ushort)CheckDocumentsOperations.CheckDocuments)]
+        Task<CheckDocumentsResponse> CheckDocuments(RequestContext context, CheckDocumentsRequest request, CancellationToken ct);
+    }
+}

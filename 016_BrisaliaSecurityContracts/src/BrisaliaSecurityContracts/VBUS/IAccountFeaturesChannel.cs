@@ -1,0 +1,12 @@
+using System;
+using VBusPInvoke.Api.Attributes;
+using Brisalia.ppdf.Contracts;
+
+namespace Brisalia.Security.Contracts.VBUS
+{
+    [VBusPublishInterfaceAttribute]
+    public interface IAccountFeaturesChannel
+    {
+        void Changed(Guid accountId, AccountFeature accountFeature);
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using VBusPInvoke.Api.Attributes;
+
+namespace Brisalia.Security.Contracts.VBUS
+{
+    [VBusPublishInterfaceAttribute]
+    public interface ISessionServiceChannel
+    {
+
+        void RemoveSession(Guid sessionId, Guid accountId);
+
+        void RemoveCachedSession(Guid sessionId, Guid accountId);
+
+        void RemoveAccountSessions(Guid accountId);
+    }
+}

@@ -1,0 +1,12 @@
+using VBusPInvoke.Api.Attributes;
+using Brisalia.ppdf.Contracts;
+
+namespace Brisalia.Security.Contracts.VBUS
+{
+    [VBusPublishInterfaceAttribute]
+    public interface ISystemFeaturesChannel
+    {
+        [VBusStickyAttribute]
+        void Changed(SystemFeatures account);
+    }
+}

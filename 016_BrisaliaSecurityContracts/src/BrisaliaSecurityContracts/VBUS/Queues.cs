@@ -1,0 +1,7 @@
+namespace Brisalia.Security.Contracts.VBUS
+{
+    public static class Queues
+    {
+        public const string AnaliticEvents = "AnaliticEvents";
+    }
+}

@@ -1,0 +1,8 @@
+namespace Brisalia.WebViewer.Contracts.Portal
+{
+    public enum SubBannerType
+    {
+        SubBannerText,
+        SubBannerLogo
+    }
+}

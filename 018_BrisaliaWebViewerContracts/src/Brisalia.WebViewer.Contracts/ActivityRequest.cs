@@ -1,0 +1,7 @@
+namespace Brisalia.WebViewer.Contracts
+{
+    public class ActivityRequest : UnlockRequest
+    {
+        public bool Unlocked { get; set; }
+    }
+}

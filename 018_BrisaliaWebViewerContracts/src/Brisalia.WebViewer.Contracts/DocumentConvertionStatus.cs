@@ -1,0 +1,49 @@
+namespace Brisalia.WebViewer.Contracts
+{
+    using System;
+    using System.Collections.Generic;
+
+    public class DocumentConvertionStatus
+    {
+        public string DocAlias
+        {
+            get; set;
+        }
+
+        public string DocExternalKey
+        {
+            get; set;
+        }
+
+        public string AccountExternalKey
+        {
+            get; set;
+        }
+
+        public DocConvertionStatusType Status
+        {
+            get; set;
+        }
+
+        public Guid StatusChangeId
+        {
+            get; set;
+        }
+
+        public List<string> Messages
+        {
+            get; set;
+        }
+    }
+
+    public enum DocConvertionStatusType
+    {
+        Queued,
+        InProgerss,
+        Converted,
+        Error,
+        TimedOut,
+        Canceled,
+        None,
+    }
+}

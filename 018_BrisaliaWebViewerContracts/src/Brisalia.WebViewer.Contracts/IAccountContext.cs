@@ -1,0 +1,13 @@
+namespace Brisalia.WebViewer.Contracts
+{
+    public interface IAccountContext
+    {
+        bool PasswordRecoveryAllow { get; }
+
+        string PasswordRecoveryCustomUrl { get; }
+
+        string PasswordRecoveryTitle { get; }
+
+        string ExternalAccountKey { get; }
+    }
+}
