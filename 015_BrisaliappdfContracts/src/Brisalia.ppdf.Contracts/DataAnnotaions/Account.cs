@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using Brisalia.Commons.VBUS.Api;
+using KeyAttribute = MessagePack.KeyAttribute;
 
 namespace Brisalia.ppdf.Contracts
 {

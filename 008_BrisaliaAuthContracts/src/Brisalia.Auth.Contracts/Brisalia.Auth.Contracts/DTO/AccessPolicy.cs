@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using Brisalia.Commons.Json;
+using KeyAttribute = MessagePack.KeyAttribute;
 
 namespace Brisalia.Auth.Contracts
 {

@@ -1,0 +1,6 @@
+namespace Brisalia.Commons.Config
+{
+    public interface IPropertiesProvider : NetStandard2.Config.IPropertiesProvider
+    {
+    }
+}
