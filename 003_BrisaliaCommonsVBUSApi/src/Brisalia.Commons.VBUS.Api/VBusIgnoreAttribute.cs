@@ -5,7 +5,7 @@ namespace Brisalia.Commons.VBUS.Api
     /// <summary>
     /// This attribute forces VBus to ignore a field or interface
     /// </summary>
-    [AttributeUsage(AttributeTargets.Interface | AttributeTargets.Field)]
+    [AttributeUsage(AttributeTargets.Interface | AttributeTargets.Field | AttributeTargets.Property)]
     public class VBusIgnoreAttribute : Attribute
     {
         private readonly string _version;

@@ -5,7 +5,7 @@ namespace Brisalia.Commons.VBUS.Api
     /// <summary>
     /// This attribute sets the HoldMessagesForLateSubscriber flag
     /// </summary>
-    [AttributeUsage(AttributeTargets.Interface)]
+    [AttributeUsage(AttributeTargets.Interface | AttributeTargets.Method)]
     public class VBusStickyAttribute : Attribute
     {
         public VBusStickyAttribute()

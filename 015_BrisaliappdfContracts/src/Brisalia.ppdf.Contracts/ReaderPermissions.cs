@@ -3,14 +3,21 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using Brisalia.Commons.Web.Rest;
 using Brisalia.ppdf.Contracts;
+using MessagePack;
+using KeyAttribute = MessagePack.KeyAttribute;
 
 namespace Brisalia.ppdf.Contracts
 {
+    [MessagePackObject]
     public class ProcessInfo
     {
+        [Key(0)]
         public string TaskId { get; set; }
+        [Key(1)]
         public int Progress { get; set; }
+        [Key(2)]
         public string Message { get; set; }
+        [Key(3)]
         public DateTime LastChange { get; set; }
 
     }

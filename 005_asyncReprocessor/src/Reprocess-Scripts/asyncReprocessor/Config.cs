@@ -47,10 +47,10 @@ namespace asyncReprocessor
 
             _content = new Dictionary<FileFormatType, ContentTypeConfig>
             {
-                { FileFormatType.Document, new ContentTypeConfig { ShouldProcess = ParseBoolean("reprocess.documents", myConfig), ContentSettingId = ParseGuid("document.setting.id", myConfig) } },
-                { FileFormatType.Image, new ContentTypeConfig { ShouldProcess = ParseBoolean("reprocess.images", myConfig), ContentSettingId = ParseGuid("image.setting.id", myConfig) } },
-                { FileFormatType.Video, new ContentTypeConfig { ShouldProcess = ParseBoolean("reprocess.videos", myConfig), ContentSettingId = ParseGuid("video.setting.id", myConfig) } },
-                { FileFormatType.Audio, new ContentTypeConfig { ShouldProcess = ParseBoolean("reprocess.audios", myConfig), ContentSettingId = ParseGuid("audio.setting.id", myConfig) } }
+                { FileFormatType.std, new ContentTypeConfig { ShouldProcess = ParseBoolean("reprocess.documents", myConfig), ContentSettingId = ParseGuid("document.setting.id", myConfig) } },
+                { FileFormatType.img, new ContentTypeConfig { ShouldProcess = ParseBoolean("reprocess.images", myConfig), ContentSettingId = ParseGuid("image.setting.id", myConfig) } },
+                { FileFormatType.vid, new ContentTypeConfig { ShouldProcess = ParseBoolean("reprocess.videos", myConfig), ContentSettingId = ParseGuid("video.setting.id", myConfig) } },
+                { FileFormatType.aud, new ContentTypeConfig { ShouldProcess = ParseBoolean("reprocess.audios", myConfig), ContentSettingId = ParseGuid("audio.setting.id", myConfig) } }
             };
 
             _docTypeKeys = new List<string>();

@@ -3,7 +3,6 @@ using System.Diagnostics.Tracing;
 using System.IO;
 using System.Reflection;
 using Brisalia.Commons.Config;
-using Brisalia.Commons.Logging;
 using PropertiesParser = Brisalia.Commons.Config.PropertiesParser;
 
 namespace asyncReprocessor

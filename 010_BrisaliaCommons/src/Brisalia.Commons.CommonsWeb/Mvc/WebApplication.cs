@@ -103,14 +103,15 @@ namespace Brisalia.Commons.Web
                 Logger?.Info("DomainUnload");
                 DisposeEverything();
             };
-            HostingEnvironment.StopListening += (sender, args) =>
+            // bound by name: Mono's System.Web has no HostingEnvironment.StopListening, and a direct use makes the JIT refuse this whole method
+            typeof(HostingEnvironment).GetEvent("StopListening")?.AddEventHandler(null, new EventHandler((sender, args) =>
             {
                 Task.Run(() =>
                 {
                     Logger?.Info("StopListening");
                     DisposeEverything();
                 });
-            };
+            }));
 
             AppStarting = true;
             try

@@ -173,12 +173,12 @@ namespace Brisalia.Commons.Web.Universal
             return req.Params.Get(VERSION_PARAMETER);
         }
 
-        public static IRequestContext Wrap(HttpRequestMessage req, HttpResponseMessage response = null)
+        public static IRequestContext Wrap(this HttpRequestMessage req, HttpResponseMessage response = null)
         {
             return new WebApiRequestContextAdapter(req, response);
         }
 
-        public static IRequestContext Wrap(HttpContextBase ctx)
+        public static IRequestContext Wrap(this HttpContextBase ctx)
         {
             return new WebRequestContextAdapter(ctx);
         }

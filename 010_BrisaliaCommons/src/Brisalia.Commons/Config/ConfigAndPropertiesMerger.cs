@@ -43,6 +43,7 @@ namespace Brisalia.Commons.Config
 					if (comment != null)
 					{
 						_lines.Add(comment);
+						LineCount = comment.OriginalLineNumber + 1; // an updated property takes no new line: keep the next line off this comment
 					}
 				}
 			}

@@ -31,8 +31,8 @@ namespace Brisalia.Commons.Config
 		public void ExpandFromJs(StreamReader sr, bool ignoreLanguageKey = false)
 		{
 			var all = sr.ReadToEnd();
-			// remove all white spaces, new lines and tabs
-			all = Regex.Replace(all, @"\s", "");
+			// remove all white spaces, new lines and tabs (outside of strings)
+			all = Regex.Replace(all, @"""(?:[^""\\]|\\.)*""|\s", match => match.Value[0] == '"' ? match.Value : "");
 			var iMsg = all.IndexOf("addMessages(\"");
 			if (iMsg == -1)
 			{

@@ -3,6 +3,8 @@ namespace Brisalia.Commons.Web.Contracts
     public enum AnnotationSharingType
     {
         GroupHierarchy,
-        DrmPolicy
+        DrmPolicy,
+        Off,
+        OnlyOwnAnnotations
     }
 }

@@ -9,6 +9,8 @@ using Brisalia.WebViewer.Contracts;
 using Brisalia.WebViewer.Contracts.Portal;
 using Brisalia.Commons.Security;
 using Version = Brisalia.ppdf.Contracts.Version;
+using Watermark = Brisalia.ppdf.Contracts.Watermark;
+using OutlookPermissionRequest = Brisalia.WebViewer.Contracts.OutlookPermissionRequest;
 
 namespace Brisalia.ppdf.Client
 {

@@ -8,6 +8,7 @@ using Brisalia.ppdf.Contracts;
 using Brisalia.Commons.Client.Http;
 using System.Collections.Generic;
 using Brisalia.WebViewer.Contracts;
+using Watermark = Brisalia.ppdf.Contracts.Watermark;
 
 namespace Brisalia.ppdf.Client
 {

@@ -17,6 +17,7 @@ using Brisalia.Commons.Security;
 using System.Net.Http.Formatting;
 using Brisalia.WebViewer.Contracts;
 using Brisalia.WebViewer.Contracts.Portal;    
+using OutlookPermissionRequest = Brisalia.WebViewer.Contracts.OutlookPermissionRequest;
 
 namespace Brisalia.ppdf.Client
 {
@@ -385,7 +386,7 @@ namespace Brisalia.ppdf.Client
         {
             FormSubmitContext formSubmitContext = new FormSubmitContext()
             {
-                FormSubmitType = FormSubmitType.Login,
+                FormSubmitType = FormSubmitType.Manual,
                 ClientDeviceId = deviceId,
                 Version = version.Id.ToString(),
                 ClientIpAddress = ipAddress,

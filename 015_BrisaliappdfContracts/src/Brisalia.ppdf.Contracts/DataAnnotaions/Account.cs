@@ -209,11 +209,11 @@ namespace Brisalia.ppdf.Contracts
 
         public AccountFeature GetAccountFeatures()
         {
-            return (AccountFeature)((VideoEnabled ? (long)AccountFeature.VideoSupported : 0L) | (AudioEnabled ? (long)AccountFeature.AudioSupported : 0L) | 
-                   (ThumbnailScalingEnabled ? (long)AccountFeature.ThumbnailScalingSupported : 0L) | 
+            return (AccountFeature)((VideoEnabled ? (long)AccountFeature.VideoEnabled : 0L) | (AudioEnabled ? (long)AccountFeature.AudioEnabled : 0L) | 
+                   (ThumbnailScalingEnabled ? (long)AccountFeature.ThumbnailScalingEnabled : 0L) | 
                    (AllowDownloadSourceFile ? (long)AccountFeature.AllowDownloadSourceFile : 0L) | 
                    (RemoveProtectedFromDownloadedFiles ? (long)AccountFeature.RemoveProtectedFromDownloadedFiles : 0L) | 
-                   (OptionFloatingLoginForm ? (long)AccountFeature.OptionFloatingLoginForm : 0L) | 
+                   (OptionFloatingLoginForm ? (long)AccountFeature.UseFloatingForms : 0L) | 
                    (NotificationSettingsEnabled ? (long)AccountFeature.NotificationSettingsEnabled : 0L) | 
                    (ManualLoginEnabled ? (long)AccountFeature.ManualLoginEnabled : 0L) | 
                    (IntegrationSettingsEnabled ? (long)AccountFeature.IntegrationSettingsEnabled : 0L) | 
@@ -229,7 +229,7 @@ namespace Brisalia.ppdf.Contracts
                    (LegacyDrmPolicyExpiryHandlingEnabled ? (long)AccountFeature.LegacyDrmPolicyExpiryHandlingEnabled : 0L) | 
                    (SSOSettingsEnabled ? (long)AccountFeature.SSOSettingsEnabled : 0L) | 
                    (FlattenToImageEnabled ? (long)AccountFeature.FlattenToImageEnabled : 0L) | 
-                   (WvImageSlicingEnabled ? (long)AccountFeature.WVImageSlicingEnabled : 0L) | 
+                   (WvImageSlicingEnabled ? (long)AccountFeature.WvImageSlicingEnabled : 0L) | 
                    (LimitAnnotationHighlightText ? (long)AccountFeature.LimitAnnotationHighlightText : 0L) | 
                    (AdminSsoEnabled ? (long)AccountFeature.AdminSsoEnabled : 0L) | 
                    (EndUserLimitCapEnabled ? (long)AccountFeature.EndUserLimitCapEnabled : 0L) | 

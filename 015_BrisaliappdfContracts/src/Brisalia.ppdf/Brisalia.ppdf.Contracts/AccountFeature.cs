@@ -38,6 +38,8 @@ namespace Brisalia.ppdf.Contracts
         AdminSsoEnabled = 1L << 26,//67108864
         EndUserLimitCapEnabled = 1L << 27, //134217728
         WebViewerControlsEnabled = 1L << 28, //268435456
+        PrintingLimits = 1L << 29, //536870912
+        RestrictedIpAddresses = 1L << 30, //1073741824
         
     }
 }

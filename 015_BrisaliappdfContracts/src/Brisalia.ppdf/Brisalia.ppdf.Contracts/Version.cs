@@ -6,7 +6,6 @@ using Brisalia.Commons.VBUS.Api;
 using Brisalia.ppdf.Contracts.Injector;
 using Contracts = Brisalia.ppdf.Contracts;
 using Newtonsoft.Json;
-using Brisalia.Commons.Finance;
 using System.Xml.Serialization;
 
 namespace Brisalia.ppdf.Contracts

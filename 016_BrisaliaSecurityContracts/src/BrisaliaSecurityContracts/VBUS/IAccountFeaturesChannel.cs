@@ -1,5 +1,5 @@
 using System;
-using VBusPInvoke.Api.Attributes;
+using Brisalia.Commons.VBUS.Api;
 using Brisalia.ppdf.Contracts;
 
 namespace Brisalia.Security.Contracts.VBUS

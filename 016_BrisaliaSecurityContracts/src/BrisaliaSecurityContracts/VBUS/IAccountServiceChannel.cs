@@ -1,7 +1,6 @@
 using AccountService.Contracts;
-using VBusPInvoke.Api;
-using VBusPInvoke.Api.Attributes;
-using Brisalia.Commons.SystemFeatures;
+using Brisalia.Commons.Api;
+using Brisalia.Commons.VBUS.Api;
 
 namespace Brisalia.Security.Contracts.VBUS
 {

@@ -1,7 +1,7 @@
 using AccountService.Contracts;
 using AccountService.Contracts.Localization;
 using System.Collections.Generic;
-using VBusPInvoke.Api.Attributes;
+using Brisalia.Commons.VBUS.Api;
 
 namespace Brisalia.Security.Contracts.VBUS
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using VBusPInvoke.Api.Attributes;
+using Brisalia.Commons.VBUS.Api;
 using Brisalia.Auth.Unlock.Contracts.Structures;
 
 namespace Brisalia.Security.Contracts.VBUS

@@ -1,5 +1,5 @@
-using VBusPInvoke.Api;
-using VBusPInvoke.Api.Attributes;
+using Brisalia.Commons.Api;
+using Brisalia.Commons.VBUS.Api;
 
 namespace Brisalia.Security.Contracts.VBUS
 {

@@ -1,4 +1,4 @@
-using VBusPInvoke.Api.Attributes;
+using Brisalia.Commons.VBUS.Api;
 using Brisalia.ppdf.Contracts;
 
 namespace Brisalia.Security.Contracts.VBUS

@@ -1,6 +1,6 @@
 using MessagePack;
 using System.Collections.Generic;
-using VBusPInvoke.Api.Attributes;
+using Brisalia.Commons.VBUS.Api;
 
 namespace Brisalia.WebViewer.Contracts
 {

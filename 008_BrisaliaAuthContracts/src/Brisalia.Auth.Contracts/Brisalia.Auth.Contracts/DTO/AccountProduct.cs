@@ -22,7 +22,7 @@ namespace Brisalia.Auth.Contracts
         [Key(3)]
         public AnnotationSharingType AnnotationSharingType { get; }
 
-        public AccountProduct(Edition edition, List<string> drmPolicyLevels, AccountFeature accountFeatures, AnnotationSharingType annotationSharingType = AnnotationSharingType.Off)
+        public AccountProduct(Edition edition, AccountFeature accountFeatures, List<string> drmPolicyLevels, AnnotationSharingType annotationSharingType = AnnotationSharingType.Off)
         {
             ProductEdition = edition;
             DrmPolicyLevels = drmPolicyLevels;

@@ -26,9 +26,9 @@ namespace Brisalia.Commons.Security
                 if (part != string.Empty)
                 {
                     var index = url.IndexOf(part, lastIndex, StringComparison.InvariantCultureIgnoreCase);
-                    var firstCharIndex = url.IndexOf(part[0], lastIndex);
 
-                    if (index == -1 || index != firstCharIndex)
+                    // only the first part, when no '*' precedes it, is bound to the start of the url
+                    if (index == -1 || (lastIndex == 0 && parts[0] != string.Empty && index != 0))
                     {
                         return false;
                     }

@@ -2,7 +2,8 @@ using AccountService.Contracts;
 using AccountService.Contracts.Localization;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using VBusPInvoke.Api.Attributes;
+using Brisalia.Commons.VBUS.Api;
+using Brisalia.Commons.Api;
 
 namespace Brisalia.Security.Contracts.VBUS.Api
 {

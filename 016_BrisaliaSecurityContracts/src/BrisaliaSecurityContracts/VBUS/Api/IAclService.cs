@@ -3,7 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using VBusPInvoke.Api.Attributes;
+using Brisalia.Commons.VBUS.Api;
+using Brisalia.Commons.Api;
 using Brisalia.WebViewer.Contracts;
 
 namespace Brisalia.Security.Contracts.VBUS.Api

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
-using VBusPInvoke.Api.Attributes;
+using Brisalia.Commons.VBUS.Api;
+using Brisalia.Commons.Api;
 
 namespace Brisalia.Security.Contracts.VBUS.Api
 {

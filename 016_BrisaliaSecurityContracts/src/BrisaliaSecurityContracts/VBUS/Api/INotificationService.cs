@@ -1,7 +1,8 @@
 using NotificationService.Contracts;
 using System.Threading;
 using System.Threading.Tasks;
-using VBusPInvoke.Api.Attributes;
+using Brisalia.Commons.VBUS.Api;
+using Brisalia.Commons.Api;
 using Brisalia.ppdf.Contracts;
 
 namespace Brisalia.Security.Contracts.VBUS.Api {

@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
-using VBusPInvoke.Api.Attributes;
+using Brisalia.Commons.VBUS.Api;
+using Brisalia.Commons.Api;
 using Brisalia.ppdf.Contracts;
 using System;
 using SessionService.Contracts;

@@ -169,7 +169,7 @@ namespace Brisalia.WebViewer.Client.WvUnlockClient
         var exponent = HexEncoder.HexToByteArray(ld.Exponent);
 
         var key = new RsaKeyParameters(false,
-          new Org.BouncyCastle.Math.BigInteger(modulus),
+          new Org.BouncyCastle.Math.BigInteger(1, modulus),
           new Org.BouncyCastle.Math.BigInteger(exponent));
 
         cipher.Init(true, key);

@@ -24,7 +24,7 @@ namespace Brisalia.Commons.Security.Mvc
                 var request = filterContext.HttpContext.Wrap();
                 var token = TokenExtractor.ExtractAuthenticationToken(request);
 
-                principal = Task.Run(() => PrincipalFactory.CreatePrincipalAsync(request, token)).Result;
+                principal = Task.Run(() => PrincipalFactory.CreatePrincipalAsync(request, token)).GetAwaiter().GetResult();
             }
             catch (AuthenticationException e)
             {

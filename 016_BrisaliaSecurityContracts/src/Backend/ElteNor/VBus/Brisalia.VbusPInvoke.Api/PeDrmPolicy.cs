@@ -147,23 +147,23 @@ namespace Brisalia.Security.Contracts.VBUS.Api.FullPermissionDataObjects
                 if (PrintLimit != -1)
                     return true;
 
-            if (accountFeatures.HasFeature(AccountFeature.SourceFileViewing))
+            if (accountFeatures.HasFeature(AccountFeature.AllowDownloadSourceFile))
                 if (AllowDownloadSourceFile == true)
                     return true;
 
-            if (accountFeatures.HasFeature(AccountFeature.IpAddresses))
+            if (accountFeatures.HasFeature(AccountFeature.IPAddressLimitEnabled))
                 if (IpAddressesMax != -1)
                     return true;
-            if (accountFeatures.HasFeature(AccountFeature.DocumentLimits))
+            if (accountFeatures.HasFeature(AccountFeature.DocumentLimitEnabled))
                 if (DocumentLimit != -1)
                     return true;
-            if (accountFeatures.HasFeature(AccountFeature.OpenLimits))
+            if (accountFeatures.HasFeature(AccountFeature.ContentOpenLimitEnabled))
                 if (OpenLimit != -1)
                     return true;
-            if (accountFeatures.HasFeature(AccountFeature.Location))
+            if (accountFeatures.HasFeature(AccountFeature.LocationRestrictionsEnabled))
                 if (!String.IsNullOrEmpty(LocationRestrictions))
                     return true;
-            if (accountFeatures.HasFeature(AccountFeature.LocationPermits))
+            if (accountFeatures.HasFeature(AccountFeature.LocationPermitsEnabled))
                 if (!String.IsNullOrEmpty(LocationPermits))
                     return true;
             if (annotationSharingType == AnnotationSharingType.OnlyOwnAnnotations)

@@ -1,0 +1,9 @@
+namespace asyncReprocessor
+{
+    public enum ReprocessStatus
+    {
+        Initial,
+        Requested,
+        Failed
+    }
+}

@@ -1,0 +1,10 @@
+namespace Brisalia.Auth.Contracts
+{
+    public enum Edition
+    {
+        Standard,
+        Professional,
+        Enterprise,
+        V1
+    }
+}

@@ -1,0 +1,6 @@
+namespace Brisalia.Auth.Contracts
+{
+	public class Page : Brisalia.Commons.Web.Rest.Pagination
+	{
+	}
+}

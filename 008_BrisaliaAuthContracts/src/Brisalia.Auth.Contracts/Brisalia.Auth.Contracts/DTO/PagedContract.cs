@@ -1,0 +1,6 @@
+namespace Brisalia.Auth.Contracts
+{
+	public class PagedContract<T> : Brisalia.ppdf.Contracts.PagedContract<T>
+	{
+	}
+}

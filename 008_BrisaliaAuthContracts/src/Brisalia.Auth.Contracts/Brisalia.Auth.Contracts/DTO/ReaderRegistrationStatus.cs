@@ -1,0 +1,9 @@
+namespace Brisalia.Auth.Contracts
+{
+    public enum ReaderRegistrationStatus
+    {
+        None,
+        Pending,
+        Registered
+    }
+}

@@ -1,0 +1,8 @@
+namespace Brisalia.Auth.Contracts
+{
+    public enum SsoLiteMode
+    {
+        Disabled,
+        Enabled
+    }
+}

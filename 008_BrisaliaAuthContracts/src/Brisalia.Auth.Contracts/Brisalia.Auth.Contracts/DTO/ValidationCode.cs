@@ -1,0 +1,29 @@
+namespace Brisalia.Auth.Contracts
+{
+    public enum ValidationCode
+    {
+        CODE_7UD,
+        CODE_BW5,
+        CODE_DVC3,
+        CODE_VC3,
+        CODE_VF3,
+        CODE_DOVC3,
+        CODE_DPVC3,
+        CODE_RC7,
+        CODE_RC8,
+        CODE_IPVC3,
+        CODE_QE2,
+        CODE_RQE2,
+        CODE_QW1,
+        CODE_W29,
+        CODE_4K3,
+        CODE_PS1,
+        CODE_3YQ,
+        CODE_2P3,
+        CODE_QS2,
+        CODE_2P4,
+        CODE_4U9,
+        CODE_4AP,
+        CODE_VP3
+    }
+}

@@ -1,0 +1,7 @@
+namespace Brisalia.Auth.Contracts.Reports
+{
+	public enum ReportType
+	{
+		Document
+	}
+}

@@ -1,0 +1,8 @@
+namespace Brisalia.Auth.Unlock.Contracts.Structures
+{
+    public enum WebViewerSessionTokenVerificationType
+    {
+        SessionToken,
+        SsoToken
+    }
+}

@@ -1,0 +1,6 @@
+namespace Brisalia.Commons.Security
+{
+    public interface IAuthenticationToken
+    {
+    }
+}

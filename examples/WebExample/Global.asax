@@ -1,0 +1,1 @@
+<%@ Application Inherits="Brisalia.Examples.Web.Global" Language="C#" %>

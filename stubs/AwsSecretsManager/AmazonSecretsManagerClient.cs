@@ -1,0 +1,134 @@
+// Stands in for the AWS Secrets Manager client of AWSSDK.SecretsManager (not served here): only the members that
+// 011 SecretsRetriever calls. Secrets are kept on this machine: one JSON file per secret, "{SecretId}.json", in the folder
+// named by the appSettings key "aws.secrets.folder" or else by the environment variable AWS_SECRETS_FOLDER.
+using System;
+using System.Configuration;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using Amazon.Runtime;
+using Amazon.SecretsManager.Model;
+
+namespace Amazon.SecretsManager
+{
+    public interface IAmazonSecretsManager : IDisposable
+    {
+        Task<GetSecretValueResponse> GetSecretValueAsync(GetSecretValueRequest request, CancellationToken cancellationToken = default(CancellationToken));
+    }
+
+    public class AmazonSecretsManagerClient : IAmazonSecretsManager
+    {
+        public const string SecretsFolderSetting = "aws.secrets.folder";
+        public const string SecretsFolderVariable = "AWS_SECRETS_FOLDER";
+
+        private readonly RegionEndpoint _region;
+
+        public AmazonSecretsManagerClient(string awsAccessKeyId, string awsSecretAccessKey, RegionEndpoint region)
+        {
+            _region = region;
+        }
+
+        public AmazonSecretsManagerClient(RegionEndpoint region)
+        {
+            _region = region;
+        }
+
+        public Task<GetSecretValueResponse> GetSecretValueAsync(GetSecretValueRequest request, CancellationToken cancellationToken = default(CancellationToken))
+        {
+            return Task.Run(() => GetSecretValue(request), cancellationToken);
+        }
+
+        private GetSecretValueResponse GetSecretValue(GetSecretValueRequest request)
+        {
+            if (string.IsNullOrEmpty(request.SecretId))
+            {
+                throw new InvalidParameterException("SecretId is required");
+            }
+            if (request.VersionStage != null && request.VersionStage != "AWSCURRENT")
+            {
+                throw new ResourceNotFoundException("only the AWSCURRENT version stage is kept: " + request.SecretId);
+            }
+            var folder = ConfigurationManager.AppSettings[SecretsFolderSetting];
+            if (string.IsNullOrEmpty(folder))
+            {
+                folder = Environment.GetEnvironmentVariable(SecretsFolderVariable);
+            }
+            if (string.IsNullOrEmpty(folder))
+            {
+                throw new InvalidRequestException("no secrets folder: set appSettings \"" + SecretsFolderSetting + "\" or the environment variable " + SecretsFolderVariable);
+            }
+            var file = Path.Combine(folder, request.SecretId + ".json");
+            if (!File.Exists(file))
+            {
+                throw new ResourceNotFoundException("Secrets Manager can't find the specified secret " + request.SecretId + " in region " + _region.SystemName);
+            }
+            return new GetSecretValueResponse
+            {
+                Name = request.SecretId,
+                SecretString = File.ReadAllText(file)
+            };
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public class AmazonSecretsManagerException : AmazonServiceException
+    {
+        public AmazonSecretsManagerException(string message) : base(message)
+        {
+        }
+    }
+}
+
+namespace Amazon.SecretsManager.Model
+{
+    public class GetSecretValueRequest
+    {
+        public string SecretId { get; set; }
+        public string VersionStage { get; set; }
+    }
+
+    public class GetSecretValueResponse
+    {
+        public string Name { get; set; }
+        public string SecretString { get; set; }
+        public MemoryStream SecretBinary { get; set; }
+    }
+
+    public class DecryptionFailureException : AmazonSecretsManagerException
+    {
+        public DecryptionFailureException(string message) : base(message)
+        {
+        }
+    }
+
+    public class InternalServiceErrorException : AmazonSecretsManagerException
+    {
+        public InternalServiceErrorException(string message) : base(message)
+        {
+        }
+    }
+
+    public class InvalidParameterException : AmazonSecretsManagerException
+    {
+        public InvalidParameterException(string message) : base(message)
+        {
+        }
+    }
+
+    public class InvalidRequestException : AmazonSecretsManagerException
+    {
+        public InvalidRequestException(string message) : base(message)
+        {
+        }
+    }
+
+    public class ResourceNotFoundException : AmazonSecretsManagerException
+    {
+        public ResourceNotFoundException(string message) : base(message)
+        {
+        }
+    }
+}
