@@ -230,6 +230,10 @@ namespace Brisalia.Tests.Web
             }
 
             Assert.AreEqual("h", webApi.GetRequestHeader("x-id"));
+            Assert.AreEqual("h", mvc.Wrap().GetRequestHeader("X-ID"));
+            Assert.AreEqual("10.0.0.7", mvc.Wrap().ClientIp);
+            message.Properties["MS_HttpContext"] = mvc;
+            Assert.AreEqual("10.0.0.7", webApi.ClientIp);
             Assert.AreEqual(".example.com", webApi.CookieDomain);
             Assert.AreEqual(".example.com", mvc.Wrap().CookieDomain);
             Assert.IsNull(RequestHelper.GetCookieHost(new Uri("http://10.1.2.3/")));
