@@ -8,7 +8,6 @@ fastcgi_port=${2:-9000}
 app_dir=$(cd "$(dirname "$0")" && pwd)
 run_dir=$(mktemp -d /tmp/brisalia-example.XXXXXX)
 chmod 755 "$run_dir"
-mkdir -p "$app_dir/App_Data/logs"
 
 cat > "$run_dir/nginx.conf" <<CONF
 daemon off;

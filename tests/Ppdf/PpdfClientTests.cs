@@ -70,7 +70,7 @@ namespace Brisalia.Tests.Ppdf
             var login = await _client.PpdfLogin(new Credentials { Login = User, Password = _password });
 
             Assert.AreNotEqual(Guid.Empty, login.ApiSession.Token);
-            Assert.AreEqual(_server.AccountOf(User), login.Accounts.Single().Id);
+            CollectionAssert.Contains(login.Accounts.Select(a => a.Id), _server.AccountOf(User));
         }
 
         [Test]

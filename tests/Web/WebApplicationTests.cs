@@ -45,9 +45,9 @@ namespace Brisalia.Tests.Web
         }
 
         public IEmailSender Email => EmailSender;
-        public IGlobalExceptionHandler ExceptionHandler => GlobalExceptionHandler;
         public void Start() => Application_Start();
         public void BeginRequest() => Application_BeginRequest(this, EventArgs.Empty);
+        public void Error() => Application_Error();
     }
 
     public class FixedAccountProvider : IRequestAccountProvider
@@ -167,8 +167,11 @@ namespace Brisalia.Tests.Web
             app.BeginRequest();
             Assert.AreEqual(long.Parse(first.Split(' ')[1]) + 1, long.Parse(RequestLoggingContext.Properties["id"].Split(' ')[1]));
 
-            TestWebApplication.HandleException(app.ExceptionHandler, new InvalidOperationException("late"));
+            HttpContext.Current.AddError(new InvalidOperationException("late"));
+            app.Error();
             StringAssert.Contains("Url: http://localhost/page", Errors().Single());
+            Assert.IsNull(HttpContext.Current.Error);
+            Assert.AreEqual("/Error", HttpContext.Current.Response.RedirectLocation);
         }
 
         [Test]

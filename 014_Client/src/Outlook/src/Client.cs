@@ -499,7 +499,7 @@ namespace Brisalia.ppdf.Client
         {
             HttpRequestMessage msg = _ppdfMessageFactory.CreateWatermarkDeleteRequest(session, watermarkId);
             var response = await _httpClient.SendAsync(msg, HttpCompletionOption.ResponseHeadersRead);
-            return await response.Content.ReadAsAsync<HttpResponseMessage>();
+            return response;
         }
 
         public async Task<HttpStatusCode> SetPermission(Permission permission, RequestContext session)
