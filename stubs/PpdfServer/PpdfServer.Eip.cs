@@ -29,8 +29,8 @@ namespace Brisalia.Stubs.PpdfServer
                     if (method == "POST" && resource.Length == 1)
                         return a =>
                         {
-                            var response = Create(a.AccessPolicies, request.Json(), "Name");
-                            var policy = a.AccessPolicies.Values.Last();
+                            var policy = request.Json();
+                            var response = Create(a.AccessPolicies, policy, "Name", "AccessPolicy");
                             if ((bool?)policy["SetAsGlobal"] == true)
                                 a.AccountSettings["GlobalAccessPolicy"] = policy["Id"];
                             return response;
@@ -58,7 +58,7 @@ namespace Brisalia.Stubs.PpdfServer
                     break;
                 case "timezone":
                     if (method == "GET" && resource.Length == 1)
-                        return a => Json(HttpStatusCode.OK, new JArray(TimeZoneInfo.GetSystemTimeZones()
+                        return a => Json(HttpStatusCode.OK, new JArray(TimeZoneInfo.GetSystemTimeZones().DefaultIfEmpty(TimeZoneInfo.Utc)
                             .Select(z => new JObject { ["Id"] = z.Id, ["Name"] = z.DisplayName })));
                     break;
                 case "availablelocations":
@@ -99,7 +99,7 @@ namespace Brisalia.Stubs.PpdfServer
             var id = Guid.NewGuid().ToString();
             reader["Id"] = id;
             account.Readers[id] = reader;
-            return Created(ReaderOut(reader), id);
+            return Created(ReaderOut(reader), id, "Reader");
         }
 
         private static StubResponse SetAccountSettings(AccountData account, JObject settings)
@@ -139,7 +139,7 @@ namespace Brisalia.Stubs.PpdfServer
             group["ReaderIds"] = new JArray(readers);
             group["GroupIds"] = new JArray(groups);
             account.Groups[id] = group;
-            return Created(group, id);
+            return Created(group, id, "Group");
         }
 
         private static List<string> Ids(JToken token)

@@ -1,7 +1,6 @@
 // Part of the stand-in for the ppdf API server: documents, versions, folders, policies, forms, watermarks, accounts,
 // staff users, portal settings, tags, Outlook reader permissions and reprocessing, all held in memory per account.
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -59,20 +58,20 @@ namespace Brisalia.Stubs.PpdfServer
                     if (method == "GET" && resource.Length == 1) return a => Json(HttpStatusCode.OK, Paged(Filter(a.Folders.Values, request)));
                     break;
                 case "policy":
-                    if (method == "POST" && resource.Length == 1) return a => Create(a.Policies, request.Json(), "Name");
+                    if (method == "POST" && resource.Length == 1) return a => Create(a.Policies, request.Json(), "Name", "Policy");
                     if (method == "GET" && resource.Length == 1) return a => Json(HttpStatusCode.OK, Paged(Filter(a.Policies.Values, request)));
                     break;
                 case "form":
                     if (method == "GET" && resource.Length == 1) return a => Json(HttpStatusCode.OK, Paged(Filter(a.Forms.Values, request)));
                     break;
                 case "watermark":
-                    if (method == "POST" && resource.Length == 1) return a => Create(a.Watermarks, request.Json(), "Name");
+                    if (method == "POST" && resource.Length == 1) return a => Create(a.Watermarks, request.Json(), "Name", "Watermark");
                     if (method == "DELETE" && resource.Length == 2) return a => Delete(a.Watermarks, ParseId(resource[1]), "Watermark");
                     break;
                 case "account":
                     if (method == "POST" && resource.Length == 1) return a => CreateAccount(request);
                     if (method == "PUT" && resource.Length == 2) return a => UpdateAccount(ParseId(resource[1]), request.Json());
-                    if (method == "DELETE" && resource.Length == 1) return a => DeleteAccount(request.User, ParseId(request.Query["id"]));
+                    if (method == "DELETE" && resource.Length == 1) return a => DeleteAccount(ParseId(request.Query["id"]));
                     break;
                 case "outlookpermission":
                     if (method == "POST" && resource.Length == 1) return a => OutlookPermission(a, request.Json());
@@ -131,7 +130,7 @@ namespace Brisalia.Stubs.PpdfServer
 
         private static JObject FindVersion(AccountData account, Guid id) => Find(account.Versions, id, "Version");
 
-        private StubResponse Create(Dictionary<Guid, JObject> items, JObject item, string requiredName)
+        private StubResponse Create(Dictionary<Guid, JObject> items, JObject item, string requiredName, string resource)
         {
             if (string.IsNullOrWhiteSpace((string)item[requiredName]))
                 throw new StubException(HttpStatusCode.BadRequest, requiredName + " is required");
@@ -139,13 +138,13 @@ namespace Brisalia.Stubs.PpdfServer
             item["Id"] = id;
             item["CreatedOn"] = DateTime.UtcNow;
             items[id] = item;
-            return Created(item, id);
+            return Created(item, id, resource);
         }
 
-        private StubResponse Created(JToken item, object id)
+        private StubResponse Created(JToken item, object id, string resource)
         {
             var response = Json(HttpStatusCode.Created, item, "created " + id);
-            response.Location = BaseUri + "api/2.0/" + id;
+            response.Location = BaseUri + "api/2.0/" + resource + "/" + id;
             return response;
         }
 
@@ -290,12 +289,19 @@ namespace Brisalia.Stubs.PpdfServer
             return string.Join("/", path);
         }
 
-        private StubResponse Upload(AccountData account, StubRequest request)
+        // An upload is a multipart body: 'rawfile' (the file) and 'settings' (a DocumentForm as JSON).
+        private static Tuple<string, byte[]> UploadedFile(StubRequest request, out JObject settings)
         {
             var parts = request.Multipart();
             if (!parts.TryGetValue("rawfile", out var file) || !parts.TryGetValue("settings", out var settingsPart))
                 throw new StubException(HttpStatusCode.BadRequest, "The parts 'rawfile' and 'settings' are required");
-            var settings = JObject.Parse(Encoding.UTF8.GetString(settingsPart.Item2));
+            settings = JObject.Parse(Encoding.UTF8.GetString(settingsPart.Item2));
+            return file;
+        }
+
+        private StubResponse Upload(AccountData account, StubRequest request)
+        {
+            var file = UploadedFile(request, out var settings);
             var fileName = file.Item1 ?? (string)settings["FileName"];
             var policyId = (Guid?)settings["PolicyId"] ?? throw new StubException(HttpStatusCode.BadRequest, "PolicyId is required");
             Find(account.Policies, policyId, "Policy");
@@ -321,16 +327,13 @@ namespace Brisalia.Stubs.PpdfServer
             };
             account.Documents[id] = document;
             var version = NewVersion(account, document, fileName, file.Item2, (string)settings["VersionName"], (bool?)settings["AsyncAPI"] ?? false);
-            return Created(VersionOut(account, version), version["Id"]);
+            return Created(VersionOut(account, version), version["Id"], "Version");
         }
 
         private StubResponse Reupload(AccountData account, StubRequest request, Guid documentId)
         {
             var document = FindDocument(account, documentId);
-            var parts = request.Multipart();
-            if (!parts.TryGetValue("rawfile", out var file) || !parts.TryGetValue("settings", out var settingsPart))
-                throw new StubException(HttpStatusCode.BadRequest, "The parts 'rawfile' and 'settings' are required");
-            var settings = JObject.Parse(Encoding.UTF8.GetString(settingsPart.Item2));
+            var file = UploadedFile(request, out var settings);
             var policyId = (Guid?)settings["PolicyId"];
             if (policyId != null)
                 document["PolicyId"] = Find(account.Policies, policyId.Value, "Policy")["Id"];
@@ -467,7 +470,7 @@ namespace Brisalia.Stubs.PpdfServer
             document["CreatedOn"] = DateTime.UtcNow;
             account.Documents[id] = document;
             var version = NewVersion(account, document, (string)source["OriginalFileName"], raw, (string)source["Name"], (bool?)request["AsyncAPI"] ?? false);
-            return Created(VersionOut(account, version), version["Id"]);
+            return Created(VersionOut(account, version), version["Id"], "Version");
         }
 
         private StubResponse CreateFolder(AccountData account, JObject folder)
@@ -482,7 +485,7 @@ namespace Brisalia.Stubs.PpdfServer
             account.Folders[id] = folder;
             folder["FolderIdPath"] = FolderIdPath(account, id);
             account.Folders[parentId]["HasSubFolder"] = true;
-            return Created(folder, id);
+            return Created(folder, id, "Folder");
         }
 
         private StubResponse CreateAccount(StubRequest request)
@@ -498,7 +501,7 @@ namespace Brisalia.Stubs.PpdfServer
             account["Id"] = id;
             _accounts[id] = NewAccount(account);
             request.User.AccountIds.Add(id);
-            return Created(account, id);
+            return Created(account, id, "Account");
         }
 
         private StubResponse UpdateAccount(Guid id, JObject account)
@@ -514,7 +517,7 @@ namespace Brisalia.Stubs.PpdfServer
             return Json(HttpStatusCode.OK, account, "updated " + id);
         }
 
-        private StubResponse DeleteAccount(StubUser user, Guid id)
+        private StubResponse DeleteAccount(Guid id)
         {
             if (!_accounts.Remove(id))
                 throw new StubException(HttpStatusCode.NotFound, "Account " + id + " not found");
@@ -531,7 +534,7 @@ namespace Brisalia.Stubs.PpdfServer
             if (account.StaffUsers.Values.Any(u => string.Equals((string)u["Username"], username, StringComparison.OrdinalIgnoreCase)))
                 throw new StubException(HttpStatusCode.Conflict, "Staff user " + username + " exists");
             staffUser.Remove("Password");
-            return Create(account.StaffUsers, staffUser, "Username");
+            return Create(account.StaffUsers, staffUser, "Username", "staffUser");
         }
 
         // Outlook permission: each e-mail becomes (or already is) a reader allowed to open each listed document.

@@ -47,7 +47,7 @@ namespace Brisalia.Tests.Web
         public IEmailSender Email => EmailSender;
         public void Start() => Application_Start();
         public void BeginRequest() => Application_BeginRequest(this, EventArgs.Empty);
-        public void Error() => Application_Error();
+        public IGlobalExceptionHandler ExceptionHandler => GlobalExceptionHandler;
     }
 
     public class FixedAccountProvider : IRequestAccountProvider
@@ -77,11 +77,13 @@ namespace Brisalia.Tests.Web
         private CapturingLoggerFactoryAdapter _log;
         private ILoggerFactoryAdapter _previousAdapter;
         private string _folder;
+        private string _userProfile;
 
         [SetUp]
         public void SetUp()
         {
             _previousAdapter = LogManager.Adapter;
+            _userProfile = Environment.GetEnvironmentVariable("USERPROFILE");
             LogManager.Adapter = _log = new CapturingLoggerFactoryAdapter();
             _folder = Path.Combine(Path.GetTempPath(), "brisalia-web-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(_folder);
@@ -91,6 +93,7 @@ namespace Brisalia.Tests.Web
         public void TearDown()
         {
             LogManager.Adapter = _previousAdapter;
+            Environment.SetEnvironmentVariable("USERPROFILE", _userProfile);
             HttpContext.Current = null;
             SafeControllerRegistry.ResetInstanceForTesting();
             Directory.Delete(_folder, true);
@@ -167,11 +170,8 @@ namespace Brisalia.Tests.Web
             app.BeginRequest();
             Assert.AreEqual(long.Parse(first.Split(' ')[1]) + 1, long.Parse(RequestLoggingContext.Properties["id"].Split(' ')[1]));
 
-            HttpContext.Current.AddError(new InvalidOperationException("late"));
-            app.Error();
+            TestWebApplication.HandleException(app.ExceptionHandler, new InvalidOperationException("late"));
             StringAssert.Contains("Url: http://localhost/page", Errors().Single());
-            Assert.IsNull(HttpContext.Current.Error);
-            Assert.AreEqual("/Error", HttpContext.Current.Response.RedirectLocation);
         }
 
         [Test]
