@@ -21,9 +21,9 @@ namespace Brisalia.Stubs.PpdfServer
                 case "reader":
                     if (method == "POST" && resource.Length == 1) return a => CreateReader(a, request.Json());
                     if (method == "GET" && Is(resource, 1, "Username")) return a => Json(HttpStatusCode.OK, ReaderOut(FindReader(a, r =>
-                        string.Equals((string)r["Username"], request.Query.TryGetValue("username", out var u) ? u : null, StringComparison.OrdinalIgnoreCase))));
+                        string.Equals((string)r["Username"], request.Arg("username"), StringComparison.OrdinalIgnoreCase))));
                     if (method == "GET" && resource.Length == 1) return a => Json(HttpStatusCode.OK, ReaderOut(FindReader(a, r =>
-                        (string)r["Id"] == (request.Query.TryGetValue("id", out var id) ? id : null))));
+                        (string)r["Id"] == request.Arg("id"))));
                     break;
                 case "accesspolicy":
                     if (method == "POST" && resource.Length == 1)
@@ -47,7 +47,7 @@ namespace Brisalia.Stubs.PpdfServer
                     if (method == "POST" && resource.Length == 1) return a => CreateGroup(a, request.Json());
                     if (method == "GET" && Is(resource, 1, "Name"))
                         return a => Json(HttpStatusCode.OK, a.Groups.Values.FirstOrDefault(g => string.Equals((string)g["Name"],
-                            request.Query.TryGetValue("name", out var n) ? n : null, StringComparison.OrdinalIgnoreCase))
+                            request.Arg("name"), StringComparison.OrdinalIgnoreCase))
                             ?? throw new StubException(HttpStatusCode.NotFound, "Group not found"));
                     if (method == "PUT" && resource.Length == 3 && resource[2].Equals("members", StringComparison.OrdinalIgnoreCase))
                         return a => UpdateMembers(a, resource[1], request.Json());
@@ -195,7 +195,7 @@ namespace Brisalia.Stubs.PpdfServer
 
         private static string ReportType(StubRequest request)
         {
-            request.Query.TryGetValue("report", out var report);
+            var report = request.Arg("report");
             if (!ReportTypes.Contains(report))
                 throw new StubException(HttpStatusCode.BadRequest, "Unknown report '" + report + "'");
             return report;
@@ -204,7 +204,7 @@ namespace Brisalia.Stubs.PpdfServer
         private static StubResponse UsageReport(AccountData account, StubRequest request)
         {
             ReportType(request);
-            request.Query.TryGetValue("reader", out var readerId);
+            var readerId = request.Arg("reader");
             FindReader(account, r => (string)r["Id"] == readerId);
             var rows = account.Usage.Where(u => u.Key.StartsWith(readerId + "|")).Select(u =>
             {
@@ -231,9 +231,9 @@ namespace Brisalia.Stubs.PpdfServer
         private static StubResponse ClearUsage(AccountData account, StubRequest request)
         {
             ReportType(request);
-            request.Query.TryGetValue("reader", out var readerId);
-            request.Query.TryGetValue("documentId", out var documentId);
-            request.Query.TryGetValue("id", out var id);
+            var readerId = request.Arg("reader");
+            var documentId = request.Arg("documentId");
+            var id = request.Arg("id");
             var cleared = account.Usage.Keys.Where(key =>
             {
                 var parts = key.Split('|');

@@ -41,7 +41,7 @@ namespace Brisalia.Stubs.PpdfServer
                     break;
                 case "version":
                     if (method == "GET" && Is(resource, 1, "GetMostRecentVersion")) return a => MostRecentVersions(a, request);
-                    if (method == "GET" && Is(resource, 1, "GetProgressInfo")) return a => Json(HttpStatusCode.OK, FindVersion(a, ParseId(request.Query["id"]))["ProcessInfo"]);
+                    if (method == "GET" && Is(resource, 1, "GetProgressInfo")) return a => Json(HttpStatusCode.OK, FindVersion(a, ParseId(request.Arg("id")))["ProcessInfo"]);
                     if (method == "POST" && Is(resource, 1, "Unique")) return a => CreateUnique(a, request.Json());
                     if (method == "POST" && Is(resource, 1, "Copy")) return a => Copy(a, request.Json());
                     if (method == "GET" && resource.Length == 3 && resource[1].Equals("ByHex", StringComparison.OrdinalIgnoreCase))
@@ -54,7 +54,7 @@ namespace Brisalia.Stubs.PpdfServer
                 case "folder":
                     if (method == "POST" && resource.Length == 1) return a => CreateFolder(a, request.Json());
                     if (method == "GET" && resource.Length == 1 && request.Query.ContainsKey("id"))
-                        return a => Json(HttpStatusCode.OK, Find(a.Folders, ParseId(request.Query["id"]), "Folder"));
+                        return a => Json(HttpStatusCode.OK, Find(a.Folders, ParseId(request.Arg("id")), "Folder"));
                     if (method == "GET" && resource.Length == 1) return a => Json(HttpStatusCode.OK, Paged(Filter(a.Folders.Values, request)));
                     break;
                 case "policy":
@@ -71,7 +71,7 @@ namespace Brisalia.Stubs.PpdfServer
                 case "account":
                     if (method == "POST" && resource.Length == 1) return a => CreateAccount(request);
                     if (method == "PUT" && resource.Length == 2) return a => UpdateAccount(ParseId(resource[1]), request.Json());
-                    if (method == "DELETE" && resource.Length == 1) return a => DeleteAccount(ParseId(request.Query["id"]));
+                    if (method == "DELETE" && resource.Length == 1) return a => DeleteAccount(ParseId(request.Arg("id")));
                     break;
                 case "outlookpermission":
                     if (method == "POST" && resource.Length == 1) return a => OutlookPermission(a, request.Json());

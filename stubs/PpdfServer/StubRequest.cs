@@ -48,6 +48,12 @@ namespace Brisalia.Stubs.PpdfServer
         public byte[] Body { get; }
         public StubUser User { get; set; }
 
+        /// <summary>A query argument, or null.</summary>
+        public string Arg(string name)
+        {
+            return Query.TryGetValue(name, out var value) ? value : null;
+        }
+
         public string Header(string name)
         {
             return _request.Headers[name];
