@@ -51,7 +51,10 @@ namespace Brisalia.Tests.AsyncReprocessor
             CollectionAssert.AreEqual(new Guid?[] { null, null }.Concat(versions.Select(v => (Guid?)v)), requests.Select(r => (Guid?)r["VersionId"]));
             Assert.IsTrue(requests.All(r => r["RestritProcessingForContentType"].ToString(Newtonsoft.Json.Formatting.None) == "[\"std\"]"));
             Assert.IsTrue(requests.All(r => (Guid)r["SetPoliciesForContentType"]["std"] == DocumentSettingId));
-            StringAssert.Contains($"Reprocess version {versions[1]}: Requested", log);
+            foreach (var target in folders.Select(f => "folder " + f).Concat(versions.Select(v => "version " + v)))
+            {
+                StringAssert.Contains($"Reprocess {target}: Requested", log);
+            }
         }
 
         [Test]
@@ -91,13 +94,17 @@ namespace Brisalia.Tests.AsyncReprocessor
                 string.Concat(settings.Select(s => $"<add key=\"{s.Key}\" value=\"{SecurityElement.Escape(s.Value)}\" />")) +
                 "</appSettings></configuration>");
             var directory = TestContext.CurrentContext.TestDirectory;
+            var logs = Path.Combine(directory, "Logs");
+            if (Directory.Exists(logs))
+            {
+                Directory.Delete(logs, true);
+            }
             var domain = AppDomain.CreateDomain("asyncReprocessor", null,
                 new AppDomainSetup { ApplicationBase = directory, ConfigurationFile = configFile });
             try
             {
                 var exitCode = domain.ExecuteAssembly(Path.Combine(directory, "asyncReprocessor.exe"));
-                var logFile = new DirectoryInfo(Path.Combine(directory, "Logs")).GetFiles("*.log").OrderBy(f => f.LastWriteTimeUtc).Last();
-                return (exitCode, File.ReadAllText(logFile.FullName));
+                return (exitCode, File.ReadAllText(Directory.GetFiles(logs, "*.log").Single()));
             }
             finally
             {

@@ -175,6 +175,8 @@ namespace Brisalia.Tests.Commons
                 var secrets = new SecretPropertiesProvider(values);
 
                 Assert.AreEqual("User=sa;Password=p@ss;", secrets.GetProperty("db"));
+                File.Delete(Path.Combine(_folder, "secrets/db-secret.json"));
+                Assert.AreEqual("User=sa;Password=p@ss;", secrets.GetProperty("db"), "a secret is read once");
                 Assert.That(() => secrets.GetProperty("other"), Throws.InstanceOf<Amazon.SecretsManager.Model.ResourceNotFoundException>());
                 values.Values.Remove("aws.region");
                 Assert.AreEqual(values.Values["db"], new SecretPropertiesProvider(values).GetProperty("db"));

@@ -219,6 +219,9 @@ namespace Brisalia.Tests.Contracts
             Assert.That(back.Form.Id, Is.EqualTo(formId));
             Assert.That(back.Folder.Id, Is.EqualTo(folderId));
             Assert.That(back.ClientIpAddress, Is.EqualTo("10.1.1.1"));
+
+            current.DocVersion.Doc = null;
+            Assert.That(Brisalia.ppdf.Contracts.v1_0.FormSubmitContext.MapFromCurrentContractVersion(current).Doc.DocCode, Is.EqualTo("ABC"));
         }
 
         [Test]

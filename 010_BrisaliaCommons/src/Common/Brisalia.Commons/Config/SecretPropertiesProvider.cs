@@ -62,6 +62,7 @@ namespace Brisalia.Commons.Config
                     if (!_cache.TryGetValue(lSecretName, out var lSecret))
                     {
                         lSecret = SecretsRetriever.GetSecret(_awsUser, _awsSecret, _awsRegion, lSecretName);
+                        _cache[lSecretName] = lSecret;
                     }
 
                     lToken.SecretValue = lSecret[lToken.SecretProperty].Value<string>();

@@ -170,7 +170,6 @@ namespace Brisalia.ppdf.Contracts.v1_0
                     DownloadUrl = context.DocVersion.DownloadUrl,
                     InternalId = context.DocVersion.InternalId,
                     LastUpdatedOn = context.DocVersion.LastUpdatedOn,
-                    OptionDrmFlags = context.DocVersion.Doc.OptionDrmFlags,
                     SkipPages = context.DocVersion.SkipPages,
                     Status = context.DocVersion.Status,
                     WebViewerType = context.DocVersion.WebViewerType,
@@ -209,6 +208,7 @@ namespace Brisalia.ppdf.Contracts.v1_0
                 doc.DocBaseUrl = document.DocBaseUrl;
                 doc.EipUrl = document.EipUrl;
                 doc.OptionFloatingLoginForm = document.OptionFloatingLoginForm;
+                doc.OptionDrmFlags = document.OptionDrmFlags;
                 doc.CustomField = document.Policy?.CustomField;
 
                 if (document.Policy != null)
