@@ -1,8 +1,7 @@
 // Stands in for the AWS Secrets Manager client of AWSSDK.SecretsManager (not served here): only the members that
 // 011 SecretsRetriever calls. Secrets are kept on this machine: one JSON file per secret, "{SecretId}.json", in the folder
-// named by the appSettings key "aws.secrets.folder" or else by the environment variable AWS_SECRETS_FOLDER.
+// named by the environment variable AWS_SECRETS_FOLDER.
 using System;
-using System.Configuration;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
@@ -11,14 +10,13 @@ using Amazon.SecretsManager.Model;
 
 namespace Amazon.SecretsManager
 {
-    public interface IAmazonSecretsManager : IDisposable
+    public interface IAmazonSecretsManager
     {
         Task<GetSecretValueResponse> GetSecretValueAsync(GetSecretValueRequest request, CancellationToken cancellationToken = default(CancellationToken));
     }
 
     public class AmazonSecretsManagerClient : IAmazonSecretsManager
     {
-        public const string SecretsFolderSetting = "aws.secrets.folder";
         public const string SecretsFolderVariable = "AWS_SECRETS_FOLDER";
 
         private readonly RegionEndpoint _region;
@@ -44,18 +42,10 @@ namespace Amazon.SecretsManager
             {
                 throw new InvalidParameterException("SecretId is required");
             }
-            if (request.VersionStage != null && request.VersionStage != "AWSCURRENT")
-            {
-                throw new ResourceNotFoundException("only the AWSCURRENT version stage is kept: " + request.SecretId);
-            }
-            var folder = ConfigurationManager.AppSettings[SecretsFolderSetting];
+            var folder = Environment.GetEnvironmentVariable(SecretsFolderVariable);
             if (string.IsNullOrEmpty(folder))
             {
-                folder = Environment.GetEnvironmentVariable(SecretsFolderVariable);
-            }
-            if (string.IsNullOrEmpty(folder))
-            {
-                throw new InvalidRequestException("no secrets folder: set appSettings \"" + SecretsFolderSetting + "\" or the environment variable " + SecretsFolderVariable);
+                throw new InvalidRequestException("no secrets folder: set the environment variable " + SecretsFolderVariable);
             }
             var file = Path.Combine(folder, request.SecretId + ".json");
             if (!File.Exists(file))
@@ -64,20 +54,8 @@ namespace Amazon.SecretsManager
             }
             return new GetSecretValueResponse
             {
-                Name = request.SecretId,
                 SecretString = File.ReadAllText(file)
             };
-        }
-
-        public void Dispose()
-        {
-        }
-    }
-
-    public class AmazonSecretsManagerException : AmazonServiceException
-    {
-        public AmazonSecretsManagerException(string message) : base(message)
-        {
         }
     }
 }
@@ -92,40 +70,39 @@ namespace Amazon.SecretsManager.Model
 
     public class GetSecretValueResponse
     {
-        public string Name { get; set; }
         public string SecretString { get; set; }
         public MemoryStream SecretBinary { get; set; }
     }
 
-    public class DecryptionFailureException : AmazonSecretsManagerException
+    public class DecryptionFailureException : AmazonServiceException
     {
         public DecryptionFailureException(string message) : base(message)
         {
         }
     }
 
-    public class InternalServiceErrorException : AmazonSecretsManagerException
+    public class InternalServiceErrorException : AmazonServiceException
     {
         public InternalServiceErrorException(string message) : base(message)
         {
         }
     }
 
-    public class InvalidParameterException : AmazonSecretsManagerException
+    public class InvalidParameterException : AmazonServiceException
     {
         public InvalidParameterException(string message) : base(message)
         {
         }
     }
 
-    public class InvalidRequestException : AmazonSecretsManagerException
+    public class InvalidRequestException : AmazonServiceException
     {
         public InvalidRequestException(string message) : base(message)
         {
         }
     }
 
-    public class ResourceNotFoundException : AmazonSecretsManagerException
+    public class ResourceNotFoundException : AmazonServiceException
     {
         public ResourceNotFoundException(string message) : base(message)
         {

@@ -1,5 +1,5 @@
 // Stands in for the Common.Logging.Log4Net adapter package (not served): a Common.Logging adapter that writes through log4net,
-// configured like the package from the properties "configType" (FILE, FILE-WATCH) and "configFile" (a log4net XML file).
+// configured like the package from the properties "configType" (FILE-WATCH) and "configFile" (a log4net XML file).
 using System;
 using System.IO;
 using Common.Logging.Configuration;
@@ -14,18 +14,9 @@ namespace Common.Logging.Log4Net
         {
             var configType = properties?["configType"]?.ToUpperInvariant();
             var configFile = properties?["configFile"];
-            if (configFile != null && !Path.IsPathRooted(configFile))
-            {
-                configFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, configFile);
-            }
-
             if (configType == "FILE-WATCH")
             {
                 XmlConfigurator.ConfigureAndWatch(new FileInfo(configFile));
-            }
-            else if (configType == "FILE")
-            {
-                XmlConfigurator.Configure(new FileInfo(configFile));
             }
         }
 

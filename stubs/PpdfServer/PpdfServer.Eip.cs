@@ -147,7 +147,7 @@ namespace Brisalia.Stubs.PpdfServer
             return (token as JArray ?? new JArray()).Select(t => (string)t).Distinct().ToList();
         }
 
-        // Members added are readers or groups; a group may not come to contain itself.
+        // Members added are readers or groups.
         private static StubResponse UpdateMembers(AccountData account, string id, JObject update)
         {
             if (!account.Groups.TryGetValue(id, out var group))
@@ -159,11 +159,7 @@ namespace Brisalia.Stubs.PpdfServer
                 if (account.Readers.ContainsKey(added))
                     readers.Add(added);
                 else if (account.Groups.ContainsKey(added))
-                {
-                    if (added == id || GroupsWithin(account, added).Contains(id))
-                        throw new StubException(HttpStatusCode.BadRequest, "Adding group " + added + " would form a cycle");
                     groups.Add(added);
-                }
                 else
                     throw new StubException(HttpStatusCode.BadRequest, "Unknown member " + added);
             }
@@ -213,9 +209,7 @@ namespace Brisalia.Stubs.PpdfServer
                 return new JObject { ["DocumentId"] = documentId, ["Name"] = (string)document?["Title"], ["OpenCount"] = u.Value };
             }).ToList();
             var sort = request.Query.TryGetValue("sort", out var s) && !string.IsNullOrEmpty(s) ? s : "Name";
-            var descending = sort.EndsWith("-");
-            sort = sort.TrimEnd('-');
-            rows = (descending ? rows.OrderByDescending(r => Text(r[sort] ?? "")) : rows.OrderBy(r => Text(r[sort] ?? ""))).ToList();
+            rows = rows.OrderBy(r => Text(r[sort] ?? "")).ToList();
             IEnumerable<JObject> page = rows;
             if (request.Query.TryGetValue("page", out var pageText) && !string.IsNullOrEmpty(pageText))
             {

@@ -156,14 +156,14 @@ namespace Brisalia.Stubs.PpdfServer
         }
 
         // A filter is a JSON object of path/value pairs, or an array of such objects, all of which must match.
-        private static IEnumerable<JObject> Filter(IEnumerable<JObject> items, StubRequest request, Func<JObject, JObject> subject = null)
+        private static IEnumerable<JObject> Filter(IEnumerable<JObject> items, StubRequest request)
         {
             if (!request.Query.TryGetValue("filter", out var text) || string.IsNullOrWhiteSpace(text))
                 return items.ToList();
             var filter = JToken.Parse(text);
             var conditions = (filter is JArray ? filter.Children<JObject>().ToList() : new List<JObject> { (JObject)filter })
                 .SelectMany(o => o.Properties()).ToList();
-            return items.Where(item => conditions.All(c => SameValue(Resolve(subject == null ? item : subject(item), c.Name), c.Value))).ToList();
+            return items.Where(item => conditions.All(c => SameValue(Resolve(item, c.Name), c.Value))).ToList();
         }
 
         private static JToken Resolve(JObject item, string path)
@@ -484,7 +484,6 @@ namespace Brisalia.Stubs.PpdfServer
             folder["ParentFolderId"] = parentId;
             account.Folders[id] = folder;
             folder["FolderIdPath"] = FolderIdPath(account, id);
-            account.Folders[parentId]["HasSubFolder"] = true;
             return Created(folder, id, "Folder");
         }
 

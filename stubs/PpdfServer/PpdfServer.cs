@@ -30,7 +30,6 @@ namespace Brisalia.Stubs.PpdfServer
 
         public PpdfServer(int port, IEnumerable<string> users)
         {
-            Port = port;
             BaseUri = new Uri("http://127.0.0.1:" + port + "/");
             Log = Console.Out;
             foreach (var spec in users)
@@ -47,8 +46,6 @@ namespace Brisalia.Stubs.PpdfServer
             }
             _listener.Prefixes.Add(BaseUri.ToString());
         }
-
-        public int Port { get; }
 
         public Uri BaseUri { get; }
 
@@ -72,15 +69,10 @@ namespace Brisalia.Stubs.PpdfServer
             Task.Run(ListenLoop);
         }
 
-        public void Stop()
+        public void Dispose()
         {
             if (_listener.IsListening)
                 _listener.Stop();
-        }
-
-        public void Dispose()
-        {
-            Stop();
             _listener.Close();
         }
 

@@ -1,6 +1,5 @@
-// Start of the stand-in for the ppdf and EIP servers: PpdfServer.exe PORT USER:PASSWORD[:ACCOUNTID]... or @FILE (one user a line).
+// Start of the stand-in for the ppdf and EIP servers: PpdfServer.exe PORT USER:PASSWORD[:ACCOUNTID]...
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
 
@@ -12,12 +11,10 @@ namespace Brisalia.Stubs.PpdfServer
         {
             if (args.Length < 2 || !int.TryParse(args[0], out var port))
             {
-                Console.Error.WriteLine("usage: PpdfServer.exe PORT USER:PASSWORD[:ACCOUNTID]... | @USERSFILE");
+                Console.Error.WriteLine("usage: PpdfServer.exe PORT USER:PASSWORD[:ACCOUNTID]...");
                 return 2;
             }
-            var users = args.Skip(1).SelectMany(a => a.StartsWith("@")
-                ? File.ReadAllLines(a.Substring(1)).Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#"))
-                : new[] { a }).ToList();
+            var users = args.Skip(1).ToList();
             using (var server = new PpdfServer(port, users))
             {
                 server.Start();

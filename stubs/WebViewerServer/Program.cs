@@ -20,7 +20,7 @@ namespace Brisalia.Stubs.WebViewerServer
             using (var server = new WebViewerServer(port, args[1]))
             {
                 server.Start();
-                Console.WriteLine("WebViewer stand-in listening on " + server.BaseUri + " (Ctrl-C or SIGTERM stops it)");
+                Console.WriteLine("WebViewer stand-in listening on " + server.BaseUri + " (Ctrl-C stops it)");
                 stop.WaitOne();
             }
             return 0;

@@ -1,6 +1,6 @@
 // Stands in for the WebViewer service that 017_Client (RestWebViewerClient, WvUnlockClient) calls: an in-memory
-// HttpListener server on 127.0.0.1 that stores uploaded documents, answers from what it holds, and decrypts
-// (RSA PKCS#1 v1.5, then RC4) and checks the credentials of a document unlock.
+// HttpListener server on 127.0.0.1 that keeps the settings of uploaded documents, answers from what it holds, and
+// decrypts (RSA PKCS#1 v1.5, then RC4) and checks the credentials of a document unlock.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -82,7 +82,6 @@ namespace Brisalia.Stubs.WebViewerServer
                 answer = new Answer(500, new JObject
                 {
                     ["Message"] = "An error has occurred.",
-                    ["ExceptionMessage"] = ex.Message,
                     ["ExceptionType"] = ex.GetType().FullName,
                     ["StackTrace"] = ex.StackTrace
                 });
@@ -169,11 +168,6 @@ namespace Brisalia.Stubs.WebViewerServer
                 }
                 settings["Alias"] = alias;
                 document.Settings = settings;
-                if (file != null)
-                {
-                    document.File = file;
-                    document.FileField = fileField;
-                }
                 return new Answer(created ? 201 : 200, Public(document)) { Location = WebLink(alias) };
             }
         }
@@ -437,8 +431,6 @@ namespace Brisalia.Stubs.WebViewerServer
         class StoredDocument
         {
             public JObject Settings;
-            public byte[] File;
-            public string FileField;
         }
 
         class Answer
