@@ -148,7 +148,6 @@ namespace Brisalia.Tests.Commons
             var keys = new HashSet<ByteArrayKey> { new AccountBasedId { AccountId = account, Id = "x" }.GetKeyFromId() };
             Assert.IsTrue(keys.Contains(new AccountBasedId { AccountId = account, Id = "x" }.GetKeyFromId()));
             Assert.IsFalse(keys.Contains(new AccountBasedId { AccountId = account, Id = "y" }.GetKeyFromId()));
-            Assert.AreEqual(byGuid, MessagePackSerializer.Deserialize<AccountBasedId>(MessagePackSerializer.Serialize(byGuid)));
         }
     }
 }

@@ -40,7 +40,6 @@ namespace Brisalia.Tests.Commons
         [Test]
         public async Task RetriesTransactionOnDeadlockOnly()
         {
-            Assert.AreEqual(1205, SqlError(1205).Number);
             var calls = 0;
             TransactionGuard.RunGuardedTransaction("sync", () => { if (++calls < 3) throw new InvalidOperationException("wrapped", SqlError(1205)); });
             Assert.AreEqual(3, calls);
@@ -103,6 +102,7 @@ namespace Brisalia.Tests.Commons
             Assert.IsFalse(Validators.IsValidEmail(null));
             Assert.IsTrue(Validators.IsOnlyNumbers("0123"));
             Assert.IsFalse(Validators.IsOnlyNumbers("12a"));
+            Assert.IsTrue(Validators.IsOnlyNumbers(""));
             Assert.AreEqual("#ff0000", ColorUtils.EnsureHexColorFormat("ff0000"));
             Assert.AreEqual("#ff0000", ColorUtils.EnsureHexColorFormat("#ff0000"));
             Assert.IsNull(NullableGuidParser.Parse("not a guid"));

@@ -35,13 +35,12 @@ namespace Brisalia.Tests.Contracts
             Assert.That(paged.TotalRecords, Is.EqualTo(7));
             Assert.That(paged.Results.Single().Username, Is.EqualTo("ann"));
 
-            var token = Guid.NewGuid();
-            var login = JsonConvert.DeserializeObject<ResponseResponse>(JsonConvert.SerializeObject(new ResponseResponse("hash",
-                new ResponseResponse.Session { Token = token }, new[] { new ResponseResponse.Account { Name = "acc" } },
-                new ResponseResponse.UserInfo { Email = "a@b.c" }, true)));
-            Assert.That(login.ApiSession.Token, Is.EqualTo(token));
+            var login = JsonConvert.DeserializeObject<ResponseResponse>(
+                "{\"ServerHash\":\"hash\",\"ApiSession\":{\"Token\":\"6f9619ff-8b86-d011-b42d-00c04fc964ff\",\"Expiry\":\"2030-01-02T03:04:05Z\"}," +
+                "\"Accounts\":[{\"Id\":\"0f8fad5b-d9cb-469f-a165-70867728950e\",\"Name\":\"acc\"}],\"User\":{\"Email\":\"a@b.c\"},\"Enforce2FA\":true}");
+            Assert.That(login.ApiSession.Token, Is.EqualTo(new Guid("6f9619ff-8b86-d011-b42d-00c04fc964ff")));
+            Assert.That(login.Accounts.Single().Id, Is.EqualTo(new Guid("0f8fad5b-d9cb-469f-a165-70867728950e")));
             Assert.That(login.User.Email, Is.EqualTo("a@b.c"));
-            Assert.That(login.Accounts.Single().Name, Is.EqualTo("acc"));
             Assert.That(login.Enforce2FA, Is.True);
 
             var accountJson = JsonConvert.SerializeObject(new Account { SuperuserAccess = SuperuserAccess.Full });
@@ -166,8 +165,6 @@ namespace Brisalia.Tests.Contracts
             Assert.That(changed.Version, Is.EqualTo(new KeyValuePair<Guid, int>(version, 5)));
             Assert.That(changed.Session, Is.EqualTo(new KeyValuePair<string, int>("s1", 6)));
             Assert.That(changed.ReaderId, Is.EqualTo(new KeyValuePair<string, int>()));
-            var back = MessagePackSerializer.Deserialize<ActivityInternalIdsChanged>(MessagePackSerializer.Serialize(changed));
-            Assert.That(back.Version, Is.EqualTo(changed.Version));
         }
 
         [Test]

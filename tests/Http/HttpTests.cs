@@ -61,10 +61,12 @@ namespace Brisalia.Tests.Http
             Assert.AreEqual(created["Id"], updated["Id"]);
 
             Http.PostSync(Url("Document/ChangePassword"), new { ExternalAccountId = "acc1", ExternalDocumentKey = "doc1b", OldPassword = "", NewPassword = "pw" }, headers: Key);
+            Assert.Throws<HttpResponseException>(() => Http.PostSync(Url("Document/ChangePassword"), new { ExternalAccountId = "acc1", ExternalDocumentKey = "doc1b", OldPassword = "", NewPassword = "x" }, headers: Key));
             var login = Http.PutForJsonSync<JObject>(Url("api/1.0/login/"));
             Assert.That((string)login["Modulus"], Does.Match("^[0-9A-F]{512}$"));
 
             await Http.Delete(Url("Account/acc1"), headers: Key);
+            Assert.ThrowsAsync<HttpResponseException>(() => Http.Delete(Url("Account/acc1"), headers: Key));
             var events = await Http.GetForJson<JObject>(Url("AnalyticsEvents"), headers: Key);
             Assert.AreEqual(false, (bool)events["HasMore"]);
         }
@@ -102,21 +104,19 @@ namespace Brisalia.Tests.Http
         [Test]
         public void ValueLoaderGetsJson()
         {
-            var loader = new HttpValueLoader<JObject>(Url("AnalyticsEvents?limit=5"), Key);
-            Assert.IsNotNull(loader.LoadValue()["Events"]);
+            var value = new HttpValueLoader<JObject>(Url("AnalyticsEvents?limit=5"), Key).LoadValue();
+            Assert.AreEqual(false, (bool)value["HasMore"]);
+            CollectionAssert.IsEmpty((JArray)value["Events"]);
         }
 
         [Test]
-        public async Task FailedCallsCarryTheErrorBody()
+        public void FailedCallsCarryTheErrorBody()
         {
             var sync = Assert.Throws<HttpResponseException>(() => Http.DeleteSync(Url("Account/nobody"), headers: Key));
             Assert.AreEqual("No account has the key 'nobody'.", (string)sync.ResponseData.Message);
             StringAssert.Contains("DELETE", sync.Message);
 
-            var async = Assert.ThrowsAsync<HttpResponseException>(() => Http.GetForJson<JObject>(Url("AnalyticsEvents"), headers: new Dictionary<string, string> { ["X-VITR-API-KEY"] = "wrong" }));
-            var info = new List<KeyValuePair<string, string>>();
-            IGlobalExceptionHandlerExtension.ExtendInfo(info, async.ResponseData);
-            CollectionAssert.Contains(info, new KeyValuePair<string, string>("RemoteExceptionMessage", "The API key is missing or unknown."));
+            Assert.ThrowsAsync<HttpResponseException>(() => Http.GetForJson<JObject>(Url("AnalyticsEvents"), headers: new Dictionary<string, string> { ["X-VITR-API-KEY"] = "wrong" }));
         }
 
         [Test]

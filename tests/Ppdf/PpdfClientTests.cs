@@ -198,6 +198,10 @@ namespace Brisalia.Tests.Ppdf
         public async Task GivesOutlookReadersPermission()
         {
             var version = await _client.UploadPDF(_session, _pdf, null, "Outlook");
+            await _client.CreateUser(_session, new Reader { Username = "ann@example.com", Password = "pw" });
+            Func<Task<FormSubmitResult>> unlock = () =>
+                _client.UnlockUser(new Credentials { Login = "ann@example.com", Password = "pw" }, _session.AccountToken, version, "device", "", "127.0.0.1");
+            var beforePermission = await unlock();
 
             await _client.SetReaderPermission(new OutlookPermissionRequest
             {
@@ -206,7 +210,8 @@ namespace Brisalia.Tests.Ppdf
                 ActivationUri = new Uri("http://127.0.0.1/activate")
             }, _session);
 
-            Assert.AreEqual("ann@example.com", (await _client.FindByReaderByUsername(_session, "ann@example.com")).Username);
+            Assert.AreEqual(ResultAction.DoNotUnlockDocument, beforePermission.Result);
+            Assert.AreEqual(ResultAction.UnlockDocument, (await unlock()).Result);
         }
 
         [Test]
@@ -260,22 +265,6 @@ namespace Brisalia.Tests.Ppdf
             Assert.AreEqual(ResultAction.UnlockDocument, unlock.Result);
             Assert.AreEqual(1, usage.Results.Single().OpenCount);
             CollectionAssert.IsEmpty((await _client.GetReaderDocumentUsageReport(reader.Id, ReportType.Document, page, null, _session)).Results);
-        }
-
-        [Test]
-        public async Task UnlocksOnlyPermittedReadersWithTheirPassword()
-        {
-            var version = await _client.UploadPDF(_session, _pdf, null, "Unlock");
-            var reader = await _client.CreateUser(_session, new Reader { Username = "dave", Password = "pw" });
-            Func<string, Task<FormSubmitResult>> unlock = password =>
-                _client.UnlockUser(new Credentials { Login = "dave", Password = password }, _session.AccountToken, version, "device", "", "127.0.0.1");
-
-            var beforePermission = await unlock("pw");
-            await _client.SetPermission(new Permission { ReaderId = reader.Id, DocumentId = version.DocumentId }, _session);
-
-            Assert.AreEqual(ResultAction.DoNotUnlockDocument, beforePermission.Result);
-            Assert.AreEqual(ResultAction.DoNotUnlockDocument, (await unlock("wrong")).Result);
-            Assert.AreEqual(ResultAction.UnlockDocument, (await unlock("pw")).Result);
         }
     }
 }

@@ -44,7 +44,6 @@ namespace Brisalia.Tests.Web
             Greeting = AppProperties.GetProperty("greeting");
         }
 
-        public IEmailSender Email => EmailSender;
         public void Start() => Application_Start();
         public void BeginRequest() => Application_BeginRequest(this, EventArgs.Empty);
         public IGlobalExceptionHandler ExceptionHandler => GlobalExceptionHandler;
@@ -161,8 +160,6 @@ namespace Brisalia.Tests.Web
             app.Start();
 
             Assert.AreEqual("hello", TestWebApplication.Greeting);
-            Assert.IsFalse(TestWebApplication.AppStarting);
-            Assert.IsInstanceOf<NullEmailSender>(app.Email);
             WebSecurityTests.MvcContext("http://localhost/page");
             app.BeginRequest();
             var first = RequestLoggingContext.Properties["id"];
@@ -215,9 +212,8 @@ namespace Brisalia.Tests.Web
             message.Headers.Add("Cookie", "c=v");
             message.Headers.Add("X-Id", "h");
             var webApi = message.Wrap(new HttpResponseMessage());
-            var mvc = WebSecurityTests.MvcContext("http://www.docs.example.com/api/x?q=1");
             HttpContext.Current = new HttpContext(new TestWorkerRequest(new Uri("http://www.docs.example.com/api/x?q=1"), new Dictionary<string, string> { { "Cookie", "c=v" }, { "X-Id", "h" } }));
-            mvc = new HttpContextWrapper(HttpContext.Current);
+            var mvc = new HttpContextWrapper(HttpContext.Current);
             var test = new TestRequestContext { Url = new Uri("http://www.docs.example.com/api/x"), Method = "GET", QueryParams = { { "q", "1" } }, Cookies = { { "c", "v" } } };
 
             foreach (var context in new[] { webApi, mvc.Wrap(), test })

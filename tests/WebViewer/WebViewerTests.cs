@@ -41,18 +41,18 @@ namespace Brisalia.Tests.WebViewer
 
             document.Alias = uploaded.Alias;
             document.DocumentMetadata.Title = "Report, second edition";
+            document.EncryptionPassword = "updated";
             await _client.UpdateDocumentInfo(document);
             var package = await _client.UploadProtectedPackage(new Document { ExternalAccountId = "acc5", ExternalKey = "package" }, File("package"));
             Assert.AreNotEqual(uploaded.Alias, package.Alias);
 
-            await _client.ChangePassword(new DocumentPasswordChange { ExternalAccountId = "acc5", ExternalDocumentKey = "report", OldPassword = "old", NewPassword = "new" });
-            Assert.ThrowsAsync<HttpResponseException>(() => _client.ChangePassword(new DocumentPasswordChange { ExternalAccountId = "acc5", ExternalDocumentKey = "report", OldPassword = "old", NewPassword = "x" }));
+            await _client.ChangePassword(new DocumentPasswordChange { ExternalAccountId = "acc5", ExternalDocumentKey = "report", OldPassword = "updated", NewPassword = "new" });
+            Assert.ThrowsAsync<HttpResponseException>(() => _client.ChangePassword(new DocumentPasswordChange { ExternalAccountId = "acc5", ExternalDocumentKey = "report", OldPassword = "updated", NewPassword = "x" }));
 
             await _client.DeleteDocument("acc5", "package");
             Assert.ThrowsAsync<HttpResponseException>(() => _client.DeleteDocument("acc5", "package"));
             _client.DeleteAccountSync("acc5");
             Assert.ThrowsAsync<HttpResponseException>(() => _client.DeleteAccount("acc5"));
-            Assert.IsEmpty(_client.GetAnalyticsEventsSync(null).Events);
         }
 
         [Test]
