@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Security;
 using Brisalia.Stubs.PpdfServer;
 using NUnit.Framework;
@@ -20,10 +18,7 @@ namespace Brisalia.Tests.AsyncReprocessor
         [SetUp]
         public void StartServer()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            var port = Http.HttpTests.FreePort();
             _server = new PpdfServer(port, new[] { "operator:s3cret" }) { Log = null };
             _server.Start();
             _appPath = Path.Combine(Path.GetTempPath(), "asyncReprocessor-" + Guid.NewGuid());

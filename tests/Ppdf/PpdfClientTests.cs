@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 using Brisalia.Auth.Contracts;
 using Brisalia.Auth.Contracts.Reports;
@@ -33,10 +32,7 @@ namespace Brisalia.Tests.Ppdf
         [OneTimeSetUp]
         public async Task Start()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            var port = Http.HttpTests.FreePort();
             _server = new PpdfServer(port, new[] { User + ":" + _password }) { Log = TestContext.Progress };
             _server.Start();
             _client = new Client(_server.BaseUri, _server.BaseUri);
