@@ -57,8 +57,6 @@ namespace Brisalia.Tests.Commons
             var layout = new PatternLayout { ConversionPattern = "%date{yyyy-MM-dd HH:mm:ss,fff} [%level][%request{requestId}][%request{accountId}] %message%newline" };
             layout.ActivateOptions();
             var appender = new RollingFileAppender { File = Path.Combine(_folder, "server-main.log"), Layout = layout, ImmediateFlush = false, AppendToFile = true };
-            // LogParser reads the file as Encoding.Default text without a byte order mark (Windows ANSI); Mono's default would write one
-            appender.Encoding = new System.Text.UTF8Encoding(false);
             appender.ActivateOptions();
             hierarchy.Root.AddAppender(appender);
             hierarchy.Configured = true;

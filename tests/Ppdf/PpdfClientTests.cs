@@ -249,7 +249,7 @@ namespace Brisalia.Tests.Ppdf
         {
             var version = await _client.UploadPDF(_session, _pdf, null, "Usage");
             var reader = await _client.CreateUser(_session, new Reader { Username = "carol", Password = "pw" });
-            var group = await _client.CreateGroup(_session, new Group { Name = "readers" });
+            var group = await _client.CreateGroup(_session, new Group { Name = "R&D + QA" });
             await _client.AddGroupMembers(_session, group.Id, new MembershipUpdate { AddedIds = { reader.Id } });
             await _client.SetPermission(new Permission { ReaderId = group.Id, DocumentId = version.DocumentId }, _session);
             var unlock = await _client.UnlockUser(new Credentials { Login = "carol", Password = "pw" }, _session.AccountToken, version, "device", "", "127.0.0.1");
@@ -257,7 +257,7 @@ namespace Brisalia.Tests.Ppdf
             var usage = await _client.GetReaderDocumentUsageReport(reader.Id, ReportType.Document, page, null, _session);
             await _client.ClearDocumentUsage(_session, new ClearUsageReportRequest { UsageReportType = ReportType.Document, ReaderId = reader.Id });
 
-            CollectionAssert.Contains((await _client.GetGroup(_session, "readers")).ReaderIds, reader.Id);
+            CollectionAssert.Contains((await _client.GetGroup(_session, "R&D + QA")).ReaderIds, reader.Id);
             Assert.AreEqual(ResultAction.UnlockDocument, unlock.Result);
             Assert.AreEqual(1, usage.Results.Single().OpenCount);
             CollectionAssert.IsEmpty((await _client.GetReaderDocumentUsageReport(reader.Id, ReportType.Document, page, null, _session)).Results);

@@ -190,6 +190,7 @@ namespace Brisalia.Tests.Web
                 "2026-01-02 10:00:02,003 [WARN][(null)][" + Guid.NewGuid() + "] other account",
                 "2026-01-02 10:00:03,004 [FATAL][13 3][" + account + "] last failure",
             });
+            File.WriteAllLines(Path.Combine(_folder, "app-web.log.1"), new[] { "2026-01-01 09:00:00,000 [WARN][(null)][" + account + "] rolled warning" });
             File.WriteAllText(Path.Combine(_folder, "hidden-web.log"), "");
             var config = new HttpConfiguration();
             config.Routes.MapHttpRoute("log", "log/{action}/{id}", new { controller = "Log", id = RouteParameter.Optional });
@@ -200,7 +201,7 @@ namespace Brisalia.Tests.Web
             var records = await (await client.GetAsync("log/GetRecords/app?minLevel=Warn&limit=10")).Content.ReadAsAsync<LogRecord[]>();
 
             CollectionAssert.AreEqual(new[] { "app" }, groups);
-            CollectionAssert.AreEqual(new[] { "last failure", "first failure\r\n  at some frame" }, records.Select(r => r.Message));
+            CollectionAssert.AreEqual(new[] { "last failure", "first failure\r\n  at some frame", "rolled warning" }, records.Select(r => r.Message));
             Assert.AreEqual(LogLevel.Fatal, records[0].Level);
             Assert.AreEqual(3, records[0].RequestId);
         }

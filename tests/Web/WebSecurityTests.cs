@@ -277,6 +277,9 @@ namespace Brisalia.Tests.Web
         [TestCase("/api/*/edit", "/api/7/edit", true)]
         [TestCase("/api/*/edit", "/api/7/view", false)]
         [TestCase("*.js", "/lib/jquery.min.js", true)]
+        [TestCase("*.js", "/lib/jquery.jsonp.js", true)]
+        [TestCase("*/edit", "/docs/edit-history/edit", true)]
+        [TestCase("*/edit", "/docs/edit-history", false)]
         [TestCase("/API/Docs", "/api/docs", true)]
         public void UrlPatternsMatch(string pattern, string url, bool match)
         {

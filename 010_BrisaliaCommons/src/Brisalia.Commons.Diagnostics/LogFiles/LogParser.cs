@@ -63,8 +63,10 @@ namespace Brisalia.Commons.Diagnostics
                     }
                     else if (i == skipFromStart && !searchInProgress)
                     {
-                        var readLength = lastNewLinePositionInNewBatch - i + 1;
-                        read = Encoding.Default.GetString(buffer, i, readLength);
+                        // a UTF-8 byte order mark that opens the file is not part of its first line
+                        var bomLength = lastNewLinePositionInNewBatch - i >= 2 && buffer[i] == 0xEF && buffer[i + 1] == 0xBB && buffer[i + 2] == 0xBF ? 3 : 0;
+                        var readLength = lastNewLinePositionInNewBatch - i + 1 - bomLength;
+                        read = Encoding.Default.GetString(buffer, i + bomLength, readLength);
                     }
                     else
                     {

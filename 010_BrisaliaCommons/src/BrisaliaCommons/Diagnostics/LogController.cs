@@ -47,7 +47,7 @@ namespace Brisalia.Commons.Web
                 {
                     try
                     {
-                        records.AddRange(GetLogRecordsFromFile(logFilePath + i, accountId, minLevel, limit - records.Count));
+                        records.AddRange(GetLogRecordsFromFile(logFilePath + "." + i, accountId, minLevel, limit - records.Count));
                         i++;
                     }
                     catch (FileNotFoundException)

@@ -510,7 +510,7 @@ namespace Brisalia.ppdf.Client
 
         public async Task<Group> GetGroup(RequestContext session, string name)
         {
-            return await _httpClient.GetForJson<Group>(new Uri(_eipUri, "api/2.0/Group/Name?name=" + name), headers: CreateSessionHeaders(session));
+            return await _httpClient.GetForJson<Group>(_eipUri.MakeRelative("/api/2.0/Group/Name", new[] { UrlArg("name", name) }), headers: CreateSessionHeaders(session));
         }
 
         public async Task<PagedContract<Form>> GetForms(RequestContext session)

@@ -21,14 +21,18 @@ namespace Brisalia.Commons.Security
                 return string.Equals(pattern, url, StringComparison.CurrentCultureIgnoreCase);
             }
 
-            foreach (var part in parts)
+            for (var i = 0; i < parts.Length; i++)
             {
+                var part = parts[i];
                 if (part != string.Empty)
                 {
-                    var index = url.IndexOf(part, lastIndex, StringComparison.InvariantCultureIgnoreCase);
+                    // the last part, when no '*' follows it, is bound to the end of the url: take its last place there
+                    var index = i == parts.Length - 1
+                        ? url.LastIndexOf(part, StringComparison.InvariantCultureIgnoreCase)
+                        : url.IndexOf(part, lastIndex, StringComparison.InvariantCultureIgnoreCase);
 
                     // only the first part, when no '*' precedes it, is bound to the start of the url
-                    if (index == -1 || (lastIndex == 0 && parts[0] != string.Empty && index != 0))
+                    if (index == -1 || index < lastIndex || (lastIndex == 0 && parts[0] != string.Empty && index != 0))
                     {
                         return false;
                     }
