@@ -32,7 +32,7 @@ namespace Brisalia.Commons.Security
                         : url.IndexOf(part, lastIndex, StringComparison.InvariantCultureIgnoreCase);
 
                     // only the first part, when no '*' precedes it, is bound to the start of the url
-                    if (index == -1 || index < lastIndex || (lastIndex == 0 && parts[0] != string.Empty && index != 0))
+                    if (index < lastIndex || (lastIndex == 0 && parts[0] != string.Empty && index != 0))
                     {
                         return false;
                     }
