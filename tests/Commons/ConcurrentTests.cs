@@ -52,7 +52,11 @@ namespace Brisalia.Tests.Commons
             Func<SequentialConcurrentCache<Numbers, int>.ResetContext, KeyValuePair<long, Numbers>> reload = context =>
             {
                 loads.Add(context);
-                return new KeyValuePair<long, Numbers>(20, loader.LoadValue());
+                if (context?.ChangeSet == -1)
+                {
+                    cache.BufferUpdate(22, -2); // arrives while reloading and resets the cache once more
+                }
+                return new KeyValuePair<long, Numbers>(context == null ? 20 : 21, loader.LoadValue());
             };
 
             cache.BufferUpdate(12, 2);
@@ -72,7 +76,7 @@ namespace Brisalia.Tests.Commons
 
             cache.BufferUpdate(21, -1);
             cache.FlushUpdateBufferOrReload(TimeSpan.FromMinutes(1), reload);
-            Assert.AreEqual(-1, loads[1].ChangeSet);
+            CollectionAssert.AreEqual(new[] { -1, -2 }, loads.Skip(1).Select(context => context.ChangeSet));
             CollectionAssert.AreEqual(new[] { 100 }, cache.CacheItem.Values);
 
             var start = SteadyClockTimePoint.Now();
@@ -119,6 +123,13 @@ namespace Brisalia.Tests.Commons
                 Assert.IsTrue(map.TryGetKeyByValue(3, out var key) && key == "a");
                 Assert.IsTrue(map.TryRemoveByValue(3));
                 Assert.IsFalse(map.TryGetValueByKey("a", out _));
+
+                Assert.IsTrue(map.TryAdd("b", 5));
+                Assert.IsFalse(map.TryAdd("c", 5));
+                Assert.IsFalse(map.TryGetValueByKey("c", out _));
+                map.AddOrUpdate("d", 5);
+                Assert.IsFalse(map.TryGetValueByKey("b", out _));
+                Assert.IsTrue(map.TryRemoveByKey("d") && !map.TryGetKeyByValue(5, out _));
             }
 
             var dated = new DatedConcurrentTwoWayDictionary<string, int>();

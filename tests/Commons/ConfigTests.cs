@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Threading;
 using System.Xml;
 using Amazon.SecretsManager;
 using Brisalia.Commons.AWSSecrets;
@@ -48,7 +50,7 @@ namespace Brisalia.Tests.Commons
         [Test]
         public void ReadsChainOfPropertiesFilesAndTypedValues()
         {
-            Write("env.properties", "# parent\nport = 80\nurl = http://parent/\nlist = a, b,,c\nflag = true\n");
+            Write("env.properties", "# parent\nport = 80\nurl = http://parent/\nlist = a, b,,c\nflag = true\nratio = 0.5\n");
             Write("app/config/app.properties", "name = \"quoted value\"\nempty =\n");
             var file = Write("app/config/env.properties", "port = 8080\njson = {\"A\":3}\n");
 
@@ -66,6 +68,22 @@ namespace Brisalia.Tests.Commons
             Assert.Throws<KeyNotFoundException>(() => parser.GetValue("missing", throwWhenNotPresent: true));
             Assert.Throws<KeyNotFoundException>(() => parser.GetJsonValue<int[]>("name"));
             Assert.Throws<FileNotFoundException>(() => new FolderChainedPropertiesProvider(Path.Combine(_folder, "app"), new[] { "none.properties" }));
+            Assert.AreEqual("80", FolderChainedPropertiesProvider.GetPropertiesProvider(Path.Combine(_folder, "app/missing/env.properties")).GetProperty("port"));
+
+            var culture = Thread.CurrentThread.CurrentCulture;
+            var directory = Environment.CurrentDirectory;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                Assert.AreEqual(0.5, parser.GetDoubleValue("ratio"));
+                Environment.CurrentDirectory = _folder;
+                Assert.AreEqual("8080", FolderChainedPropertiesProvider.GetPropertiesProvider("app/config/env.properties").GetProperty("port"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                Environment.CurrentDirectory = directory;
+            }
         }
 
         [Test]
@@ -144,6 +162,7 @@ namespace Brisalia.Tests.Commons
             Assert.AreEqual("bob", settings.GetProperty("app.user.name"));
             Assert.AreEqual("42", settings.GetProperty("port"));
             Assert.IsNull(settings.GetProperty("app.none"));
+            Assert.IsNull(new ClassPropertiesProvider<Settings>(new Settings { UserName = null }).GetProperty("app.user.name"));
 
             var values = new Provider();
             values.Values["old.key"] = "legacy";
@@ -236,6 +255,7 @@ namespace Brisalia.Tests.Commons
 
             Assert.AreEqual("# header\na = 9 # note\n\nb = 2\n # kept\nc = 4", Encoding.UTF8.GetString(output.ToArray()));
             Assert.Throws<FormatException>(() => merger.ExpandFromProperties(new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes("no assignment")))));
+            Assert.AreNotEqual(RunMode.Watchdog, AppRunMode.Get(merger));
         }
 
         [Test]

@@ -74,6 +74,7 @@ namespace Brisalia.Tests.Commons
                 utils.ForceBuffersFlush();
                 Assert.AreEqual(_folder, utils.GetFolderPath());
                 File.WriteAllText(Path.Combine(_folder, "other-1.log"), "");
+                File.WriteAllText(Path.Combine(_folder, "server-web-main.log"), "");
 
                 var loader = new LogFilesLoader(new SimpleLogLibraryUtils(_folder));
                 CollectionAssert.AreEquivalent(new[] { "server" }, loader.GetGroupNames(new[] { "server", "auth" }));

@@ -219,6 +219,9 @@ namespace Brisalia.Tests.Contracts
 
             current.DocVersion.Doc = null;
             Assert.That(Brisalia.ppdf.Contracts.v1_0.FormSubmitContext.MapFromCurrentContractVersion(current).Doc.DocCode, Is.EqualTo("ABC"));
+
+            version.Document.FolderId = null;
+            Assert.That(v1.MapToCurrentContractVersion(version, latest).DocVersion.Doc.Folder, Is.Null);
         }
 
         [Test]

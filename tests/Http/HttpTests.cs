@@ -131,6 +131,20 @@ namespace Brisalia.Tests.Http
             var refused = new Uri("http://127.0.0.1:" + FreePort() + "/");
             var ex = Assert.Throws<HttpRequestException>(() => Http.GetForJsonSync<JObject>(refused));
             StringAssert.Contains(refused.ToString(), ex.Message);
+
+            var disposed = new DefaultHttpSafeBackend { HttpClientFactory = new DisposedClients() };
+            Assert.Throws<HttpRequestException>(() => Http.CreateConnectionGroup(new DefaultHttpClientBackend(disposed)).GetForJsonSync<JObject>(refused));
+        }
+
+        /// <summary>Hands out clients that are already disposed, as a concurrent reconnect leaves them.</summary>
+        private sealed class DisposedClients : IHttpClientFactory
+        {
+            public HttpClient CreateHttpClient()
+            {
+                var client = new HttpClient();
+                client.Dispose();
+                return client;
+            }
         }
 
         /// <summary>Answers HTTP on 127.0.0.1 with the number of the connection, resetting the first one it accepts.</summary>

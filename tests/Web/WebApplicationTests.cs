@@ -209,20 +209,22 @@ namespace Brisalia.Tests.Web
         [Test]
         public void OneRequestAbstractionServesWebApiMvcAndTests()
         {
-            var message = new HttpRequestMessage(HttpMethod.Get, "http://www.docs.example.com/api/x?Q=1");
+            var message = new HttpRequestMessage(HttpMethod.Get, "http://www.docs.example.com/api/x?Q=1%2B1");
             message.Headers.Add("Cookie", "c=v");
             message.Headers.Add("X-Id", "h");
             var webApi = message.Wrap(new HttpResponseMessage());
-            HttpContext.Current = new HttpContext(new TestWorkerRequest(new Uri("http://www.docs.example.com/api/x?q=1"), new Dictionary<string, string> { { "Cookie", "c=v" }, { "X-Id", "h" } }));
+            // a client that names its own proxy and forwarded address is still known by its own address
+            HttpContext.Current = new HttpContext(new TestWorkerRequest(new Uri("http://www.docs.example.com/api/x?q=1%2B1"),
+                new Dictionary<string, string> { { "Cookie", "c=v" }, { "X-Id", "h" }, { "Via", "1.1 proxy" }, { "X-Forwarded-For", "203.0.113.9" } }));
             var mvc = new HttpContextWrapper(HttpContext.Current);
-            var test = new TestRequestContext { Url = new Uri("http://www.docs.example.com/api/x"), Method = "GET", QueryParams = { { "q", "1" } }, Cookies = { { "c", "v" } } };
+            var test = new TestRequestContext { Url = new Uri("http://www.docs.example.com/api/x"), Method = "GET", QueryParams = { { "q", "1+1" } }, Cookies = { { "c", "v" } } };
 
             foreach (var context in new[] { webApi, mvc.Wrap(), test })
             {
                 Assert.AreEqual("GET", context.Method);
                 Assert.AreEqual("/api/x", context.Url.AbsolutePath);
                 Assert.AreEqual("v", context.GetCookie("c"));
-                Assert.AreEqual("1", context.GetQueryParam("q"));
+                Assert.AreEqual("1+1", context.GetQueryParam("q"));
                 Assert.IsFalse(context.TryGetRequestScopeObject<string>("k", out _));
                 context.StoreRequestScopeObject("k", 5);
                 Assert.AreEqual(5, context.GetRequestScopeObject<int>("k"));

@@ -114,7 +114,7 @@ namespace Brisalia.Commons.Testing
             {
                 RunSql(conn, "ALTER DATABASE [" + EscapeIdentifier(Catalog) + @"] SET OFFLINE WITH ROLLBACK IMMEDIATE;
             ALTER DATABASE [" + EscapeIdentifier(Catalog) + @"] SET ONLINE WITH ROLLBACK IMMEDIATE;
-            RESTORE DATABASE  [" + EscapeIdentifier(Catalog) +"] FROM DATABASE_SNAPSHOT ='" + EscapeLiteral(Snapshot) + "' WITH NORECOVERY;");
+            RESTORE DATABASE  [" + EscapeIdentifier(Catalog) +"] FROM DATABASE_SNAPSHOT ='" + EscapeLiteral(Snapshot) + "';");
             }
         }
 

@@ -111,13 +111,13 @@ namespace Brisalia.Commons.Cache
                     var p = Stopwatch.StartNew();
 
                     // repeat reload internal until we have a successfull load
-                    ResetContext reloadResetCtx = null;
+                    ResetContext reloadResetCtx = resetContext;
                     int i = 0;
                     do
                     {
                         _log.InfoFormat("{0}: cache ReloadInternal started: {1}", cause, i);
 
-                        reloadResetCtx = ReloadInternal(itemLoader, resetContext);
+                        reloadResetCtx = ReloadInternal(itemLoader, reloadResetCtx);
                         i++;
                     } while (reloadResetCtx != null && i < 10);
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Brisalia.Commons.Config;
@@ -131,7 +132,7 @@ namespace asyncReprocessor
             else
             {
                 double result;
-                if (!double.TryParse(value, out result))
+                if (!double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
                     throw new FormatException(string.Format("{0} in the config file ({1}) is not a proper decimal number.", id, value));
                 else
                     return result;

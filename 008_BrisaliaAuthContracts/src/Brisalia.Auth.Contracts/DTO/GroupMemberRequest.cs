@@ -45,7 +45,7 @@ namespace Brisalia.Auth.Contracts
 
 	    public bool Contains(KeyValuePair<string, int> item)
 	    {
-		    return _dictionary.Contains(item.Key);
+		    return _dictionary.Contains(item.Key) && (int) _dictionary[item.Key] == item.Value;
 	    }
 
 	    public void CopyTo(KeyValuePair<string, int>[] array, int arrayIndex)
@@ -58,6 +58,10 @@ namespace Brisalia.Auth.Contracts
 
 	    public bool Remove(KeyValuePair<string, int> item)
 	    {
+		    if (!Contains(item))
+		    {
+			    return false;
+		    }
 		    _dictionary.Remove(item.Key);
 		    return true;
 	    }
@@ -77,6 +81,10 @@ namespace Brisalia.Auth.Contracts
 
 	    public bool Remove(string key)
 	    {
+		    if (!_dictionary.Contains(key))
+		    {
+			    return false;
+		    }
 		    _dictionary.Remove(key);
 		    return true;
 	    }

@@ -1,3 +1,4 @@
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Formatting;
 using System.Web;
@@ -16,7 +17,9 @@ namespace Brisalia.Commons.Web
         public static string GetClientIp(this HttpRequestBase request)
         {
             var variables = request.ServerVariables;
-            return variables[HTTP_VIA_KEY] != null ? variables[HTTP_X_FORWARDED_FOR_KEY] : variables[REMOTE_ADDR_KEY];
+            // the forwarded address is taken only from a proxy on this machine: any client can send Via and X-Forwarded-For
+            var fromLocalProxy = IPAddress.TryParse(variables[REMOTE_ADDR_KEY], out var peer) && IPAddress.IsLoopback(peer);
+            return fromLocalProxy && variables[HTTP_VIA_KEY] != null ? variables[HTTP_X_FORWARDED_FOR_KEY] : variables[REMOTE_ADDR_KEY];
         }
         
         public static string GetClientIp(this HttpRequestMessage request)

@@ -74,7 +74,7 @@ namespace Brisalia.Commons.Web
     public class ControllerNotRegisteredException : Exception
     {
         public ControllerNotRegisteredException(Type controller, Type registry)
-            : base("Compile type controller accident deletion is enabled. The controller" + controller.FullName + " is not registered. Go to " + registry.Assembly.CodeBase + " project folder and register it with the class " + registry.Name + ".")
+            : base("Compile type controller accident deletion is enabled. The controller" + controller.FullName + " is not registered. Go to " + registry?.Assembly.CodeBase + " project folder and register it with the class " + registry?.Name + ".")
         {
         }
     }

@@ -35,7 +35,10 @@ namespace Brisalia.Commons.Diagnostics
                     if (m_streamField != null)
                     {
                         var m_stream = m_streamField.GetValue(appender);
-                        LockStream(m_stream);
+                        if (!LockStream(m_stream))
+                        {
+                            continue;
+                        }
                         try
                         {
                             ((QuietTextWriter)quietWriter.GetValue(appender)).Flush();
@@ -55,10 +58,12 @@ namespace Brisalia.Commons.Diagnostics
             AcquireLock.Invoke(stream, new object[0]);
         }
         
-        private static void LockStream(object stream)
+        // gives up after about a second: a file that the locking model cannot open stays unflushed
+        private static bool LockStream(object stream)
         {
             var AcquireLock = stream.GetType().GetMethod("AcquireLock");
             bool locked;
+            var tries = 100;
             do
             {
                 locked = (bool) AcquireLock.Invoke(stream, new object[0]);
@@ -66,7 +71,8 @@ namespace Brisalia.Commons.Diagnostics
                 {
                     Thread.Sleep(10);
                 }
-            } while (!locked);
+            } while (!locked && --tries > 0);
+            return locked;
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
@@ -160,9 +161,9 @@ namespace Brisalia.Commons.Web.Universal
         {
             var value = req.Headers.Get(HEADER_IF_MODIFIED_SINCE);
             DateTime? result = null;
-            if (!string.IsNullOrWhiteSpace(value))
+            if (!string.IsNullOrWhiteSpace(value) && DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var date))
             {
-                result = DateTime.Parse(value).ToUniversalTime();
+                result = date.ToUniversalTime();
             }
 
             return result;

@@ -40,7 +40,7 @@ namespace Brisalia.Commons.Web.Universal
 
         public void StoreRequestScopeObject<T>(string key, T obj)
         {
-            Scope.Add(key, obj);
+            Scope[key] = obj;
         }
 
         public bool TryGetRequestScopeObject<T>(string key, out T obj)

@@ -62,7 +62,7 @@ namespace Brisalia.Commons.Web.Universal
 
         public string GetQueryParam(string name)
         {
-            return HttpUtility.UrlDecode(_ctx.Request.QueryString[name]);
+            return _ctx.Request.QueryString[name];
         }
     }
 }

@@ -7,7 +7,17 @@ namespace Brisalia.Commons.Concurrent
 	{
 		public bool TryAdd(TKey key, TValue value)
 		{
-			return _dict.TryAdd(key, value) && _dictR.TryAdd(value, key);
+			if (!_dict.TryAdd(key, value))
+			{
+				return false;
+			}
+			if (!_dictR.TryAdd(value, key))
+			{
+				// the value belongs to another key: take the key back out
+				_dict.TryRemove(key, out TValue _);
+				return false;
+			}
+			return true;
 		}
 
 		public TValue AddOrUpdate(TKey key, TValue value)
@@ -15,6 +25,10 @@ namespace Brisalia.Commons.Concurrent
 			if (_dict.TryGetValue(key, out TValue existingValue))
 			{
 				_dictR.TryRemove(existingValue, out TKey _);
+			}
+			if (_dictR.TryGetValue(value, out TKey existingKey) && !EqualityComparer<TKey>.Default.Equals(existingKey, key))
+			{
+				_dict.TryRemove(existingKey, out TValue _);
 			}
 			_dictR.AddOrUpdate(value, key, (k, v) => key);
 			return _dict.AddOrUpdate(key, value, (k, v) => value);

@@ -8,7 +8,17 @@ namespace Brisalia.Commons.Concurrent
 	{
 		public bool TryAdd(TKey key, TValue value)
 		{
-			return _dict.TryAdd(key, value) && _dictR.TryAdd(value, key) && _dated.TryAdd(key, DateTime.UtcNow);
+			if (!_dict.TryAdd(key, value))
+			{
+				return false;
+			}
+			if (!_dictR.TryAdd(value, key))
+			{
+				// the value belongs to another key: take the key back out
+				_dict.TryRemove(key, out TValue _);
+				return false;
+			}
+			return _dated.TryAdd(key, DateTime.UtcNow);
 		}
 
 		public TValue AddOrUpdate(TKey key, TValue value)
@@ -16,6 +26,11 @@ namespace Brisalia.Commons.Concurrent
 			if (_dict.TryGetValue(key, out TValue existingValue))
 			{
 				_dictR.TryRemove(existingValue, out TKey _);
+			}
+			if (_dictR.TryGetValue(value, out TKey existingKey) && !EqualityComparer<TKey>.Default.Equals(existingKey, key))
+			{
+				_dict.TryRemove(existingKey, out TValue _);
+				_dated.TryRemove(existingKey, out DateTime _);
 			}
 			_dated.AddOrUpdate(key, DateTime.UtcNow, (k, v) => DateTime.UtcNow);
 			_dictR.AddOrUpdate(value, key, (k, v) => key);

@@ -117,7 +117,7 @@ namespace Brisalia.Commons.Config
 
 		public string GetProperty(string key)
 		{
-			return _properties[key].Value;
+			return _properties.TryGetValue(key, out var property) ? property.Value : null;
 		}
 
 		public IEnumerable<string> Keys => _properties.Keys;

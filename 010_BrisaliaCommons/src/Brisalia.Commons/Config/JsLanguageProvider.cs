@@ -92,7 +92,7 @@ namespace Brisalia.Commons.Config
 		{
 			if (JToken is JValue jValue)
 			{
-				_library.Add(JToken.Path, jValue.Value.ToString());
+				_library.Add(JToken.Path, jValue.Value?.ToString());
 			}
 			else
 			{

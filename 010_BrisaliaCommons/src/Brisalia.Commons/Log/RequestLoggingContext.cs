@@ -25,6 +25,10 @@ namespace Brisalia.Commons.Web
             var props = Properties;
             if (props == null)
             {
+                if (HttpContext.Current == null)
+                {
+                    return; // outside a request there is no context to keep it in
+                }
                 props = new Dictionary<string, string>();
                 HttpContext.Current.Items[PROPERTIES_KEY] = props;
             }

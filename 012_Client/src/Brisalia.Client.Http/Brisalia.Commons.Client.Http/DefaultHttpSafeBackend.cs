@@ -54,7 +54,8 @@ namespace Brisalia.Commons.Client.Http {
                 catch (Exception ex) {
                     bool retrow;
                     socketException = HandleException(ex, client, out retrow);
-                    if (retrow) {
+                    // the last try's error, socket or disposed client, goes to the caller
+                    if (retrow || tries == 0) {
                         throw;
                     }
                 }
@@ -80,7 +81,8 @@ namespace Brisalia.Commons.Client.Http {
                 catch (Exception ex) {
                     bool retrow;
                     socketException = HandleException(ex, client, out retrow);
-                    if (retrow) {
+                    // the last try's error, socket or disposed client, goes to the caller
+                    if (retrow || tries == 0) {
                         throw;
                     }
                 }
@@ -107,7 +109,8 @@ namespace Brisalia.Commons.Client.Http {
                 catch (Exception ex) {
                     bool retrow;
                     socketException = HandleException(ex, client, out retrow);
-                    if (retrow) {
+                    // the last try's error, socket or disposed client, goes to the caller
+                    if (retrow || tries == 0) {
                         throw;
                     }
                     if (socketException == null)
@@ -134,7 +137,8 @@ namespace Brisalia.Commons.Client.Http {
                 catch (Exception ex) {
                     bool retrow;
                     socketException = HandleException(ex, client, out retrow);
-                    if (retrow) {
+                    // the last try's error, socket or disposed client, goes to the caller
+                    if (retrow || tries == 0) {
                         throw;
                     }
                     if (socketException == null)

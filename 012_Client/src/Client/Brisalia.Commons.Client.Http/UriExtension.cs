@@ -66,7 +66,7 @@ namespace Brisalia.Commons.Client.Http {
 
                     buffer.Append(Uri.EscapeDataString(kv.Key));
                     buffer.Append('=');
-                    buffer.Append(Uri.EscapeDataString(kv.Value));
+                    buffer.Append(Uri.EscapeDataString(kv.Value ?? string.Empty));
                 }
             }
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Newtonsoft.Json;
 
 namespace Brisalia.Commons.NetStandard2.Config {
@@ -117,7 +118,7 @@ namespace Brisalia.Commons.NetStandard2.Config {
 				return defaultValue;
 			}
 
-			return double.Parse(value);
+			return double.Parse(value, CultureInfo.InvariantCulture);
 		}
 
 		public long GetLongValue(string key, long defaultValue = 0) {

@@ -42,7 +42,8 @@ namespace Brisalia.Commons.Diagnostics.Aspects
 
         public override void OnExit(MethodExecutionArgs args)
         {
-            if (log.IsTraceEnabled)
+            // no stopwatch when tracing was switched on while the method ran
+            if (log.IsTraceEnabled && args.MethodExecutionTag != null)
             {
                 var stopWatch = (Stopwatch)args.MethodExecutionTag;
                 if (args.Exception != null)
@@ -105,7 +106,8 @@ namespace Brisalia.Commons.Diagnostics.Aspects
                 }
                 else
                 {
-                    var taskResultProperty = task.GetType().GetProperty("Result");
+                    // the declared type: a plain Task's runtime type can hold a placeholder Result
+                    var taskResultProperty = ((MethodInfo)args.Method).ReturnType.GetProperty("Result");
                     if (taskResultProperty != null)
                     {
                         TraceInfo(args, stopWatch, taskResultProperty.GetValue(task), taskResultProperty.PropertyType);

@@ -51,11 +51,11 @@ namespace Brisalia.Commons.Config
             {
                 if (memberInfo.MemberType == MemberTypes.Property)
                 {
-                    return ((PropertyInfo) memberInfo).GetValue(_object).ToString();
+                    return ((PropertyInfo) memberInfo).GetValue(_object)?.ToString();
                 }
                 if (memberInfo.MemberType == MemberTypes.Field)
                 {
-                    return ((FieldInfo) memberInfo).GetValue(_object).ToString();
+                    return ((FieldInfo) memberInfo).GetValue(_object)?.ToString();
                 }
             }
             return null;

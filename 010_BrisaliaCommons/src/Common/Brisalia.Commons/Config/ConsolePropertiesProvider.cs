@@ -71,7 +71,7 @@ namespace Brisalia.Commons.Config
             while (string.IsNullOrEmpty(propertyValue))
             {
                 System.Console.WriteLine($"Enter value for property \"{name}\" (required):");
-                propertyValue = System.Console.ReadLine();
+                propertyValue = System.Console.ReadLine() ?? throw new System.IO.EndOfStreamException($"no value for property \"{name}\": the input has ended");
             }
             return propertyValue;
         }

@@ -136,8 +136,12 @@ namespace Brisalia.Commons.Config
                     catch (FileNotFoundException)
                     {
                     }
+                    catch (DirectoryNotFoundException)
+                    {
+                    }
                 }
-                folder = Path.GetDirectoryName(folder);
+                // a relative path ends at the current folder, the empty one
+                folder = folder.Length == 0 ? null : Path.GetDirectoryName(folder);
                 if (folder == null) break;
             }
             if (_chain.Count == 0)

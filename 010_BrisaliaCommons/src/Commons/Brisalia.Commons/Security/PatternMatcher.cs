@@ -80,7 +80,7 @@ namespace Brisalia.Commons.Security
         private static bool CheckAndStripHttpMethod(string method, ref string urlPattern)
         {
             urlPattern = urlPattern.Trim();
-            var closingBracketPos = urlPattern.IndexOf(']', 1);
+            var closingBracketPos = urlPattern.IndexOf(']');
             if (!urlPattern.StartsWith("[") || closingBracketPos == -1)
             {
                 return true;

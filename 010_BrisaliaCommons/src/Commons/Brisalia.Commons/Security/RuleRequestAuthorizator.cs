@@ -14,7 +14,9 @@ namespace Brisalia.Commons.Security
         public List<string> PublicUrls { get; set; }
         public List<string> PublicMethods { get; set; }
 
-        StringBuilder _authFailLogBuilder = new StringBuilder();
+        // one builder a thread: the one authorizator serves concurrent requests
+        [ThreadStatic]
+        static StringBuilder _authFailLogBuilder;
 
         public RuleRequestAuthorizator()
         {
@@ -36,7 +38,7 @@ namespace Brisalia.Commons.Security
             }
 
             _log.Debug(m => m("authorizing principal={0} url={1}", principal.Identity.Name, request.Url));
-            _authFailLogBuilder.Clear();
+            _authFailLogBuilder = new StringBuilder();
             var result = AuthorizeByRoles(principal.Roles, request);
 
             if (!result)

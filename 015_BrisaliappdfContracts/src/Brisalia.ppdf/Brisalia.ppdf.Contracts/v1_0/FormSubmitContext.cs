@@ -95,7 +95,7 @@ namespace Brisalia.ppdf.Contracts.v1_0
                         CreatedOn = version.Document.CreatedOn,
                         DocBaseUrl = version.Document.DocBaseUrl,
                         EipUrl = version.Document.EipUrl,
-                        Folder = new Folder { Id = version.Document.FolderId.Value },
+                        Folder = version.Document.FolderId == null ? null : new Folder { Id = version.Document.FolderId.Value },
                         FolderId = version.Document.FolderId,
                         FolderIdPath = version.Document.FolderIdPath,
                         Id = version.Document.Id,

@@ -199,7 +199,7 @@ namespace Brisalia.WebViewer.Client.WvUnlockClient
         var result = new LbResult<LoginResponse>();
         try
         {
-          result.ServedBy = res.Headers.GetValues("x-served-by").FirstOrDefault();
+          result.ServedBy = res.Headers.TryGetValues("x-served-by", out var servedBy) ? servedBy.FirstOrDefault() : null;
           if (LbHeader != null)
           {
             if (result.ServedBy == null)
