@@ -81,7 +81,7 @@ namespace Brisalia.Auth.Contracts
 
 	    public bool Remove(string key)
 	    {
-		    if (!_dictionary.Contains(key))
+		    if (!ContainsKey(key))
 		    {
 			    return false;
 		    }
