@@ -1,5 +1,5 @@
 // Stands in for the AWS Secrets Manager client of AWSSDK.SecretsManager (not served here): only the members that
-// 011 SecretsRetriever calls. Secrets are kept on this machine: one JSON file per secret, "{SecretId}.json", in the folder
+// SecretsRetriever calls. Secrets are kept on this machine: one JSON file per secret, "{SecretId}.json", in the folder
 // named by the environment variable AWS_SECRETS_FOLDER.
 using System;
 using System.IO;

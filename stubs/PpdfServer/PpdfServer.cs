@@ -1,4 +1,4 @@
-// Stands in for the ppdf API server and the EIP server (api/2.0) that 014_Client (Brisalia.ppdf.Client.Client) calls:
+// Stands in for the ppdf API server and the EIP server (api/2.0) that the ppdf client (Brisalia.ppdf.Client.Client) calls:
 // an in-memory HttpListener on 127.0.0.1 with login by challenge and response, session checks and JSON answers.
 using System;
 using System.Collections.Generic;

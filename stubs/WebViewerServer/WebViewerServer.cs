@@ -1,4 +1,4 @@
-// Stands in for the WebViewer service that 017_Client (RestWebViewerClient, WvUnlockClient) calls: an in-memory
+// Stands in for the WebViewer service that the WebViewer client (RestWebViewerClient, WvUnlockClient) calls: an in-memory
 // HttpListener server on 127.0.0.1 that keeps the settings of uploaded documents, answers from what it holds, and
 // decrypts (RSA PKCS#1 v1.5, then RC4) and checks the credentials of a document unlock.
 using System;

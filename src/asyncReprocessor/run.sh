@@ -2,10 +2,10 @@
 # Starts asyncReprocessor under Mono against the ppdf replacement (stubs/PpdfServer) on 127.0.0.1:18080,
 # the url that config/env.properties names. Usage: run.sh FOLDER_IDS VERSION_IDS_OR_FILE [PASSWORD]
 set -eu
-root=$(cd "$(dirname "$0")/.." && pwd)
+root=$(cd "$(dirname "$0")/../.." && pwd)
 out=$root/out
 dotnet build "$root/stubs/PpdfServer/PpdfServer.csproj" -o "$out/ppdf" -v q -nologo
-dotnet build "$root/005_asyncReprocessor/src/Reprocess-Scripts/asyncReprocessor/asyncReprocessor.csproj" -o "$out/asyncReprocessor" -v q -nologo
+dotnet build "$root/src/asyncReprocessor/asyncReprocessor.csproj" -o "$out/asyncReprocessor" -v q -nologo
 
 mono "$out/ppdf/PpdfServer.exe" 18080 admin@brisalia.local:secret > "$out/ppdf.log" 2>&1 &
 server=$!
