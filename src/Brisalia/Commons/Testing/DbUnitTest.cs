@@ -12,7 +12,7 @@ namespace Brisalia.Commons.Testing
         protected readonly string UniqueRunId;
         protected readonly string ConnectionString;
 
-        public Guid GetRunIdBasedPartialyRandomizedGuid(int type, int? lastSequence = null)
+        public Guid GetRunIdBasedPartiallyRandomizedGuid(int type, int? lastSequence = null)
         {
             var daytimeRandomid = RandomRunId.ToByteArray();
 
@@ -33,7 +33,7 @@ namespace Brisalia.Commons.Testing
         public bool HasContextId(Guid id)
         {
             var testRunStart = id.ToByteArray();
-            var prefix = this.GetRunIdBasedPartialyRandomizedGuid(0, 0).ToByteArray();
+            var prefix = this.GetRunIdBasedPartiallyRandomizedGuid(0, 0).ToByteArray();
             for (int i = 0; i < 8; i++)
             {
                 if (testRunStart[i] != prefix[i])
