@@ -68,7 +68,7 @@ namespace Brisalia.Commons.Testing
                 RandomRunId = Guid.NewGuid();
 
                 var catalogName = StaticTestDbUnitTestUtils.TryGetCatalogNameFromEnvironmentVariable("SQL_" + project + "_TEST_CATALOG",
-                    GetDefaultCalogName());
+                    GetDefaultCatalogName());
 
                 ConnectionString = StaticTestDbUnitTestUtils.EnsureDb<ProductInitializerT>(catalogName,
                     StaticTestDbUnitTestUtils.GetInstanceNameFromEnvironmentVariable());
@@ -97,7 +97,7 @@ namespace Brisalia.Commons.Testing
             }
         }
 
-        private string GetDefaultCalogName()
+        private string GetDefaultCatalogName()
         {
             return typeof(ProductInitializerT).Namespace.Split('.')[1].Replace(".", "_");
         }
