@@ -28,17 +28,17 @@ namespace Brisalia.Commons.Config
         }
 
         public void AskForProperties(IEnumerable<Property> properties,
-            Action<IPropertiesProvider> onPropertyRecieved)
+            Action<IPropertiesProvider> onPropertyReceived)
         {
             if (InteractiveMode)
             {
                 _consolePropertiesProvider.Properties = properties;
-                onPropertyRecieved(_consolePropertiesProvider);
+                onPropertyReceived(_consolePropertiesProvider);
                 return;
             }
 
             ValidateRequiredProperties(properties);
-            onPropertyRecieved(_propertiesProvider);
+            onPropertyReceived(_propertiesProvider);
         }
 
         private void ValidateRequiredProperties(IEnumerable<Property> properties)

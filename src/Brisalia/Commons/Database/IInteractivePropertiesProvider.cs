@@ -5,6 +5,6 @@ namespace Brisalia.Commons.Database
 {
     public interface IInteractivePropertiesProvider
     {
-        void AskForProperties(IEnumerable<Property> properties, System.Action<IPropertiesProvider> onPropertyRecieved);
+        void AskForProperties(IEnumerable<Property> properties, System.Action<IPropertiesProvider> onPropertyReceived);
     }
 }

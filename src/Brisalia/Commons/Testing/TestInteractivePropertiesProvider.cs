@@ -9,9 +9,9 @@ namespace Brisalia.Commons.Testing
     {
         public IPropertiesProvider PropertiesProvider;
 
-        public void AskForProperties(IEnumerable<Property> properties, Action<Brisalia.Commons.Config.IPropertiesProvider> onPropertyRecieved)
+        public void AskForProperties(IEnumerable<Property> properties, Action<Brisalia.Commons.Config.IPropertiesProvider> onPropertyReceived)
         {
-            onPropertyRecieved(PropertiesProvider);
+            onPropertyReceived(PropertiesProvider);
         }
     }
 }
