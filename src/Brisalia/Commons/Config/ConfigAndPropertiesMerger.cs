@@ -14,7 +14,7 @@ namespace Brisalia.Commons.Config
 			{
 				var line = sr.ReadLine();
 
-				if (IsComentOrEmptyLine(line))
+				if (IsCommentOrEmptyLine(line))
 				{
 					_lines.Add(new Comment(content: line, originalLineNumber: LineCount++));
 				}
@@ -132,11 +132,11 @@ namespace Brisalia.Commons.Config
 			return dictionary;
 		}
 
-		private static bool IsComentOrEmptyLine(string line)
+		private static bool IsCommentOrEmptyLine(string line)
 		{
-			var lineAsTrimedString = line.Trim();
+			var lineAsTrimmedString = line.Trim();
 
-			return lineAsTrimedString.Length == 0 || lineAsTrimedString[0] == '#';
+			return lineAsTrimmedString.Length == 0 || lineAsTrimmedString[0] == '#';
 		}
 
 		private readonly Dictionary<string, Property> _properties = new Dictionary<string, Property>();
