@@ -76,7 +76,7 @@ namespace Brisalia.Commons.Config
 		{
 			foreach (var property in JObject)
 			{
-				AnalizeJToken(property.Value);
+				AnalyzeJToken(property.Value);
 			}
 		}
 
@@ -84,11 +84,11 @@ namespace Brisalia.Commons.Config
 		{
 			foreach (var jToken in JToken.Children())
 			{
-				AnalizeJToken(jToken);
+				AnalyzeJToken(jToken);
 			}
 		}
 
-		private void AnalizeJToken(JToken JToken)
+		private void AnalyzeJToken(JToken JToken)
 		{
 			if (JToken is JValue jValue)
 			{
