@@ -68,8 +68,8 @@ namespace Brisalia.Commons.Config
                 xmlKeyAttribute.Value = key;
                 xmlElement.Attributes.Append(xmlKeyAttribute);
                 CreateValueAttribute(doc, valueAttributeName, value, xmlElement);
-                var doccumentNode = EnsureNode(doc, rootPath);
-                doccumentNode.AppendChild(xmlElement);
+                var documentNode = EnsureNode(doc, rootPath);
+                documentNode.AppendChild(xmlElement);
             }
         }
 
