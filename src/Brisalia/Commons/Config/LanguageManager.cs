@@ -16,16 +16,16 @@ namespace Brisalia.Commons.Config
             }
         }
 
-        public Dictionary<string, string> ToDictionary(string keyBegining=null)
+        public Dictionary<string, string> ToDictionary(string keyBeginning=null)
         {
-            if (keyBegining == null)
+            if (keyBeginning == null)
             {
                 return _library.Copy();
             }
             var ret = new Dictionary<string, string>();
             foreach (var item in _library)
             {
-                if (item.Key.StartsWith(keyBegining))
+                if (item.Key.StartsWith(keyBeginning))
                 {
                     ret.Add(item.Key, item.Value);
                 }
