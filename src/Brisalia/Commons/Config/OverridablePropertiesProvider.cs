@@ -17,8 +17,8 @@ namespace Brisalia.Commons.Config
 			string value;
 			while ((value = _propertiesProvider.GetProperty(key: key)) == null)
 			{
-				var lastDotIndex = key.IndexOf('.');
-				if (lastDotIndex == -1 || string.IsNullOrEmpty(key = key.Substring(lastDotIndex + 1)))
+				var firstDotIndex = key.IndexOf('.');
+				if (firstDotIndex == -1 || string.IsNullOrEmpty(key = key.Substring(firstDotIndex + 1)))
 				{
 					return null;
 				}
