@@ -72,21 +72,21 @@ namespace Brisalia.Commons.Config
 			var lastChar = valueText.Last();
 			if (firstChar == '"' && lastChar == '"')
 			{
-				return GetFencedString(text: valueText, v: '"');
+				return GetFencedString(text: valueText, quote: '"');
 			}
 
 			if (firstChar == '\'' && lastChar == '\'')
 			{
-				return GetFencedString(text: valueText, v: '\'');
+				return GetFencedString(text: valueText, quote: '\'');
 			}
 
 			return valueText;
 		}
 
-		private static string GetFencedString(string text, char v)
+		private static string GetFencedString(string text, char quote)
 		{
-			var indexStart = text.IndexOf(v) + 1;
-			var indexEnd = text.LastIndexOf(v) - 1;
+			var indexStart = text.IndexOf(quote) + 1;
+			var indexEnd = text.LastIndexOf(quote) - 1;
 
 			return indexStart <= indexEnd ? text.Substring(startIndex: indexStart, length: indexEnd - indexStart + 1) : string.Empty;
 		}
