@@ -4,7 +4,7 @@ namespace Brisalia.Commons.Config
     {
 	    private readonly Brisalia.Commons.NetStandard2.Config.IPropertiesProvider _propertiesProvider;
 
-		public PropertiesParser(IPropertiesProvider propertiesProvider) : base((NetStandard2.Config.IPropertiesProvider)propertiesProvider)
+		public PropertiesParser(IPropertiesProvider propertiesProvider) : base(propertiesProvider)
 	    {
 	    }
 
