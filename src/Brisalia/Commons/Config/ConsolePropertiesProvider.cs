@@ -62,8 +62,7 @@ namespace Brisalia.Commons.Config
         private static string ReadOptionalProperty(string name)
         {
             System.Console.WriteLine($"Enter value for property \"{name}\" (optional):");
-            var result = System.Console.ReadLine();
-            return result;
+            return System.Console.ReadLine();
         }
 
         private static string ReadRequiredProperty(string propertyValue, string name)
