@@ -52,10 +52,10 @@ namespace Brisalia.Commons.Client.Http {
                     return await httpAsyncFunct(client).ConfigureAwait(false);
                 }
                 catch (Exception ex) {
-                    bool retrow;
-                    socketException = HandleException(ex, client, out retrow);
+                    bool rethrow;
+                    socketException = HandleException(ex, client, out rethrow);
                     // the last try's error, socket or disposed client, goes to the caller
-                    if (retrow || tries == 0) {
+                    if (rethrow || tries == 0) {
                         throw;
                     }
                 }
@@ -79,10 +79,10 @@ namespace Brisalia.Commons.Client.Http {
                     return httpFunct(client);
                 }
                 catch (Exception ex) {
-                    bool retrow;
-                    socketException = HandleException(ex, client, out retrow);
+                    bool rethrow;
+                    socketException = HandleException(ex, client, out rethrow);
                     // the last try's error, socket or disposed client, goes to the caller
-                    if (retrow || tries == 0) {
+                    if (rethrow || tries == 0) {
                         throw;
                     }
                 }
@@ -107,10 +107,10 @@ namespace Brisalia.Commons.Client.Http {
                     return;
                 }
                 catch (Exception ex) {
-                    bool retrow;
-                    socketException = HandleException(ex, client, out retrow);
+                    bool rethrow;
+                    socketException = HandleException(ex, client, out rethrow);
                     // the last try's error, socket or disposed client, goes to the caller
-                    if (retrow || tries == 0) {
+                    if (rethrow || tries == 0) {
                         throw;
                     }
                     if (socketException == null)
@@ -135,10 +135,10 @@ namespace Brisalia.Commons.Client.Http {
                     return;
                 }
                 catch (Exception ex) {
-                    bool retrow;
-                    socketException = HandleException(ex, client, out retrow);
+                    bool rethrow;
+                    socketException = HandleException(ex, client, out rethrow);
                     // the last try's error, socket or disposed client, goes to the caller
-                    if (retrow || tries == 0) {
+                    if (rethrow || tries == 0) {
                         throw;
                     }
                     if (socketException == null)
@@ -151,15 +151,15 @@ namespace Brisalia.Commons.Client.Http {
             }
         }
 
-        Exception HandleException(Exception ex, HttpClient client, out bool retrow) {
-            retrow = false;
+        Exception HandleException(Exception ex, HttpClient client, out bool rethrow) {
+            rethrow = false;
             Exception socketException = null;
             if (IsSocketException(ex)) {
                 socketException = ex;
                 ForceReconnectHttpClient(client);
             }
             else if (!IsDisposedException(ex)) {
-                retrow = true;
+                rethrow = true;
             }
             return socketException;
         }
