@@ -373,7 +373,7 @@ namespace Brisalia.Commons.Client.Http {
             var message = CreateRequestMessage(method, uri, headers);
             using (var content = new MultipartFormDataContent($"----------{Guid.NewGuid():N}")) {
                 message.Content = content;
-                AddMulitipartContent(multipartData, content);
+                AddMultipartContent(multipartData, content);
 
                 try {
                     var response = await SendRequest(client, ct, message);
@@ -393,7 +393,7 @@ namespace Brisalia.Commons.Client.Http {
             var message = CreateRequestMessage(method, uri, headers);
             using (var content = new MultipartFormDataContent($"----------{Guid.NewGuid():N}")) {
                 message.Content = content;
-                AddMulitipartContent(multipartData, content);
+                AddMultipartContent(multipartData, content);
 
                 try {
                     var response = await SendRequest(client, ct, message);
@@ -416,7 +416,7 @@ namespace Brisalia.Commons.Client.Http {
             return httpMessage;
         }
 
-        private static void AddMulitipartContent(IEnumerable<KeyValuePair<string, object>> multipartData,
+        private static void AddMultipartContent(IEnumerable<KeyValuePair<string, object>> multipartData,
             MultipartFormDataContent content) {
             foreach (var item in multipartData) {
                 var data = item.Value;
