@@ -12,9 +12,9 @@ namespace Brisalia.Commons.Client.Http
             {
                 if (ex is HttpResponseException)
                 {
-                    HttpResponseException by = (HttpResponseException) ex;
+                    HttpResponseException responseException = (HttpResponseException) ex;
 
-                    ExtendInfo(info, by.ResponseData);
+                    ExtendInfo(info, responseException.ResponseData);
                 }
             };
         }
