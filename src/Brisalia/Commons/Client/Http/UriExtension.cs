@@ -53,14 +53,14 @@ namespace Brisalia.Commons.Client.Http {
                 else if (!baseUrl.Query.EndsWith("?") && !baseUrl.Query.EndsWith("&"))
                     buffer.Append('?');
 
-                bool isFirst = false;
+                bool afterFirst = false;
 
                 foreach (var kv in query) {
                     if (!kv.Key.Any())
                         continue;
 
-                    if (!isFirst)
-                        isFirst = true;
+                    if (!afterFirst)
+                        afterFirst = true;
                     else
                         buffer.Append('&');
 
