@@ -75,7 +75,7 @@ namespace Brisalia.WebViewer.Client.WvUnlockClient
       return EncryptOutput(key, data).ToArray();
     }
 
-    private static byte[] EncryptInitalize(byte[] key)
+    private static byte[] EncryptInitialize(byte[] key)
     {
       byte[] s = Enumerable.Range(0, 256)
         .Select(i => (byte)i)
@@ -93,7 +93,7 @@ namespace Brisalia.WebViewer.Client.WvUnlockClient
 
     private static System.Collections.Generic.IEnumerable<byte> EncryptOutput(byte[] key, System.Collections.Generic.IEnumerable<byte> data)
     {
-      byte[] s = EncryptInitalize(key);
+      byte[] s = EncryptInitialize(key);
 
       int i = 0;
       int j = 0;
