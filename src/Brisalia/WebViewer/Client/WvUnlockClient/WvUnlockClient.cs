@@ -180,11 +180,11 @@ namespace Brisalia.WebViewer.Client.WvUnlockClient
 
         var keyInBytes = cipher.DoFinal(hexRc4Key, 0, hexRc4Key.Length);
 
-        var encryptedBites = Rc4Encrypt.Encrypt(rc4Key, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(credentials)));
+        var encryptedBytes = Rc4Encrypt.Encrypt(rc4Key, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(credentials)));
 
         var content = new LoginData()
         {
-          EncryptedRequest = HexEncoder.ByteArrayToHexViaLookup32(encryptedBites),
+          EncryptedRequest = HexEncoder.ByteArrayToHexViaLookup32(encryptedBytes),
           Key = HexEncoder.ByteArrayToHexViaLookup32(keyInBytes),
           Token = ld.Token
         };
