@@ -91,11 +91,10 @@ namespace Brisalia.WebViewer.Client
         multipartData[fileFieldName] = fileContent;
       }
 
-      var result = await Http.SendMultipartMessage<UploadedDocumentInfo>(method, uri,
+      return await Http.SendMultipartMessage<UploadedDocumentInfo>(method, uri,
         multipartData,
         new UploadMessageHandler(),
         _apiHeaders);
-      return result;
     }
 
     private Uri MakeDocumentUri(string controller, Document doc)
