@@ -44,19 +44,19 @@ namespace Brisalia.Commons.AWSSecrets
                     throw new ArgumentException(key + " = $" + property + " -> invalid $aws:property%key$ specifier");
                 }
                 int keyIndex = percentSignIndex + 1;
-                int columnsignIndex = property.IndexOf('$', keyIndex);
-                if (columnsignIndex < 0)
+                int dollarSignIndex = property.IndexOf('$', keyIndex);
+                if (dollarSignIndex < 0)
                 {
                     throw new ArgumentException(key + " = $" + property + " -> invalid $aws:property%key$ specifier");
                 }
 
                 String awsKey = property.Substring(index, keyLength);
-                String awsProperty = property.Substring(keyIndex, columnsignIndex - keyIndex);
+                String awsProperty = property.Substring(keyIndex, dollarSignIndex - keyIndex);
 
 
-                result.Add(new Token() { Key = awsKey, SecretProperty = awsProperty, StartIndex = index - "$aws:".Length, EndIndex = columnsignIndex });
+                result.Add(new Token() { Key = awsKey, SecretProperty = awsProperty, StartIndex = index - "$aws:".Length, EndIndex = dollarSignIndex });
 
-                startIndex = columnsignIndex + 1;
+                startIndex = dollarSignIndex + 1;
 
             } while (startIndex < property.Length);
 
