@@ -79,7 +79,7 @@ namespace Brisalia.ppdf.Client
             {
                 throw new IOException(await ExtractErrorMessage(resp));
             }
-            return await DeserializeMesssage<ResponseResponse>(resp);
+            return await DeserializeMessage<ResponseResponse>(resp);
         }
 
         private async Task<ChallengeResponse> LoginChallenge(Guid clientNonce)
@@ -96,7 +96,7 @@ namespace Brisalia.ppdf.Client
             {
                 throw new IOException(await ExtractErrorMessage(resp));
             }
-            return await DeserializeMesssage<ChallengeResponse>(resp);
+            return await DeserializeMessage<ChallengeResponse>(resp);
         }
 
         public async Task<Version> UploadPDF(RequestContext session, string filePath, string policyId, string dirName, string name = null, bool asyncApi = false, string externalKey = "")
@@ -210,10 +210,10 @@ namespace Brisalia.ppdf.Client
         {
             HttpResponseMessage resp = await _httpClient.SendAsync(msg);
             await ValidateHttpResponse(resp, expected);
-            return await DeserializeMesssage<T>(resp);
+            return await DeserializeMessage<T>(resp);
         }
 
-        private static async Task<T> DeserializeMesssage<T>(HttpResponseMessage resp)
+        private static async Task<T> DeserializeMessage<T>(HttpResponseMessage resp)
         {
             return JsonConvert.DeserializeObject<T>(await resp.Content.ReadAsStringAsync());
         }
