@@ -268,22 +268,22 @@ namespace Brisalia.ppdf.Client
 
         private async Task<Guid> GetPolicyId(RequestContext session, string policyId)
         {
-            PagedContract<Policy> accesPolicies;
-            accesPolicies = await GetPolicies(session);
+            PagedContract<Policy> accessPolicies;
+            accessPolicies = await GetPolicies(session);
             Policy defaultAccessPolicy = null;
             if (!string.IsNullOrEmpty(policyId)) //load existing policy
             {
-                defaultAccessPolicy = accesPolicies.Results.FirstOrDefault(a => a.Id == Guid.Parse(policyId));
+                defaultAccessPolicy = accessPolicies.Results.FirstOrDefault(a => a.Id == Guid.Parse(policyId));
             }
 
             if (defaultAccessPolicy == null)
             {
-                defaultAccessPolicy = accesPolicies.Results.FirstOrDefault(a => a.Name == "default");
+                defaultAccessPolicy = accessPolicies.Results.FirstOrDefault(a => a.Name == "default");
             }
 
             if (defaultAccessPolicy == null)
             {
-                defaultAccessPolicy = accesPolicies.Results.FirstOrDefault(); //just load the first it finds
+                defaultAccessPolicy = accessPolicies.Results.FirstOrDefault(); //just load the first it finds
             }
             if (defaultAccessPolicy == null)
             {
