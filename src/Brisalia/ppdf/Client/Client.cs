@@ -231,12 +231,12 @@ namespace Brisalia.ppdf.Client
             throw new IOException(errorMessage);
         }
 
-        private static async Task<string> ExtractErrorMessage(HttpResponseMessage uploadPDFResponse)
+        private static async Task<string> ExtractErrorMessage(HttpResponseMessage response)
         {
-            var errorMessage = await uploadPDFResponse.Content.ReadAsStringAsync();
+            var errorMessage = await response.Content.ReadAsStringAsync();
             try
             {
-                if (uploadPDFResponse.Content.Headers.ContentType.MediaType == "application/json")
+                if (response.Content.Headers.ContentType.MediaType == "application/json")
                 {
                     errorMessage = JsonConvert.DeserializeObject<ValidationError>(errorMessage).Message;
                 }
