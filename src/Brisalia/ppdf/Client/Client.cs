@@ -41,16 +41,16 @@ namespace Brisalia.ppdf.Client
 
         private HttpClient _httpClient = new HttpClient();
 
-        public Client(string pPdfUrl, string eipUrl)
+        public Client(string ppdfUrl, string eipUrl)
         {
-            _ppdfUri = new Uri(pPdfUrl);
+            _ppdfUri = new Uri(ppdfUrl);
             _eipUri = new Uri(eipUrl);
             _ppdfMessageFactory = new PpdfMessageFactory(_ppdfUri, _eipUri);
         }
 
-        public Client(Uri pPdfUrl, Uri eipUrl = null)
+        public Client(Uri ppdfUrl, Uri eipUrl = null)
         {
-            _ppdfUri = pPdfUrl;
+            _ppdfUri = ppdfUrl;
             _eipUri = eipUrl;
             _ppdfMessageFactory = new PpdfMessageFactory(_ppdfUri, _eipUri);
         }
