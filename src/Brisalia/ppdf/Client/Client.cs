@@ -187,7 +187,7 @@ namespace Brisalia.ppdf.Client
                     ExternalKey = ""
                 };
             document.PolicyId = await GetPolicyId(session, policyId);
-            document.FolderId = await GetDirIdRe(session, documentId);
+            document.FolderId = await GetDocumentFolderId(session, documentId);
             document.VersionName = DateTime.Now.ToString("yyyyMMddHHmmss");
 
             return await SendAsync<Version>(_ppdfMessageFactory.CreateReuploadPDFRequest(session, filePath, document, documentId),
@@ -335,7 +335,7 @@ namespace Brisalia.ppdf.Client
             return folderContract;
         }
 
-        private async Task<Guid> GetDirIdRe(RequestContext session, string documentId)
+        private async Task<Guid> GetDocumentFolderId(RequestContext session, string documentId)
         {
             Document findDoc;
             findDoc = await SendAsync<Document>(_ppdfMessageFactory.CreateFolderIdRequest(session, documentId), HttpStatusCode.OK);
