@@ -237,8 +237,8 @@ namespace Brisalia.Tests.Ppdf
             var settings = await _client.GetAccountSettings(eip);
             settings.Timezone = (await _client.GetTimeZones(eip)).First().Id;
 
-            Assert.AreEqual(reader.Id, (await _client.FindByReaderByUsername(eip, "bob")).Id);
-            Assert.AreEqual("bob", (await _client.FindByReaderById(eip, reader.Id)).Username);
+            Assert.AreEqual(reader.Id, (await _client.FindReaderByUsername(eip, "bob")).Id);
+            Assert.AreEqual("bob", (await _client.FindReaderById(eip, reader.Id)).Username);
             Assert.AreEqual(policy.Id, settings.GlobalAccessPolicy);
             Assert.AreEqual(settings.Timezone, (await _client.SetAccountSettings(eip, settings)).Timezone);
             CollectionAssert.Contains((await _client.GetAvailableLocations(eip)).Select(l => l.Code), "CA");

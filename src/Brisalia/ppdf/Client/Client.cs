@@ -607,14 +607,14 @@ namespace Brisalia.ppdf.Client
                 headers: CreateSessionHeaders(session));
         }
 
-        public Task<Reader> FindByReaderByUsername(RequestContext session, string username)
+        public Task<Reader> FindReaderByUsername(RequestContext session, string username)
         {
             return _httpClient.GetForJson<Reader>(
                 _eipUri.MakeRelative("/api/2.0/Reader/Username/", new[] { UrlArg("username", username) }),
                 headers: CreateSessionHeaders(session));
         }
 
-        public Task<Reader> FindByReaderById(RequestContext session, string id)
+        public Task<Reader> FindReaderById(RequestContext session, string id)
         {
             return _httpClient.GetForJson<Reader>(
                 _eipUri.MakeRelative("/api/2.0/Reader/", new[] { UrlArg("id", id) }),

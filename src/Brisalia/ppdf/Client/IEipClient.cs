@@ -106,14 +106,14 @@ namespace Brisalia.ppdf.Client
 		/// </remarks>
 		/// <param name="session">the given <see cref="RequestContext"/> to use </param>
 		/// <param name="username">The username of the reader to lookup</param>
-		Task<Reader> FindByReaderByUsername(RequestContext session, string username);
+		Task<Reader> FindReaderByUsername(RequestContext session, string username);
 
 		/// <summary>
 		/// Retrieves a <see cref="Reader"/> by using an id.
 		/// </summary>
 		/// <param name="session">the given <see cref="RequestContext"/> to use </param>
 		/// <param name="id">The id of the reader to lookup</param>
-		Task<Reader> FindByReaderById(RequestContext session, string id);
+		Task<Reader> FindReaderById(RequestContext session, string id);
 
 		/// <summary>
 		/// Gets the <see cref="AccountSettings"/>
