@@ -101,7 +101,7 @@ namespace Brisalia.ppdf.Client
 		/// Creates a Watermark within Ppdf
 		/// </summary>
 		/// <param name="session">Session object with auth credentials known to be valid</param>
-		Task<Watermark> CreateWatermark(RequestContext session, Watermark policy);
+		Task<Watermark> CreateWatermark(RequestContext session, Watermark watermark);
 
 		/// <summary>
 		/// Deletes a Watermark within Ppdf
