@@ -178,9 +178,9 @@ namespace Brisalia.ppdf.Client
 		/// <summary>
 		/// Retrieves a persistent Forms from Ppdf
 		/// </summary>
-		/// <param name="_session">Session object with auth credentials known to be valid</param>
+		/// <param name="session">Session object with auth credentials known to be valid</param>
 		/// <returns>A list of forms Ppdf</returns>
-		Task<Brisalia.ppdf.Contracts.PagedContract<Form>> GetForms(RequestContext _session);
+		Task<Brisalia.ppdf.Contracts.PagedContract<Form>> GetForms(RequestContext session);
 
 		/// <summary>
 		/// Creates a copy, version child, or branch of a document in Ppdf 1.0
