@@ -329,10 +329,8 @@ namespace Brisalia.ppdf.Client
 
         public async Task<PagedContract<Folder>> GetFolders(RequestContext session)
         {
-            PagedContract<Folder> folderContract;
-            folderContract = await SendAsync<PagedContract<Folder>>(_ppdfMessageFactory.CreateGetFoldersRequest(session, ""),
+            return await SendAsync<PagedContract<Folder>>(_ppdfMessageFactory.CreateGetFoldersRequest(session, ""),
                 HttpStatusCode.OK);
-            return folderContract;
         }
 
         private async Task<Guid> GetDocumentFolderId(RequestContext session, string documentId)

@@ -187,9 +187,7 @@ namespace Brisalia.ppdf.Client
 
 		public HttpRequestMessage CreateCreateUniqueRequest(RequestContext context, UniqueDoc doc)
 		{
-			var msg = CreateRequestMessage(HttpMethod.Post, _ppdfBase.MakeRelative("Version/Unique"), context, doc);
-
-			return msg;
+			return CreateRequestMessage(HttpMethod.Post, _ppdfBase.MakeRelative("Version/Unique"), context, doc);
 		}
 
 		public HttpRequestMessage CreateAccountRequest(RequestContext context, Account account)
@@ -242,8 +240,7 @@ namespace Brisalia.ppdf.Client
 
 		public HttpRequestMessage CreateDeleteDocumentsRequest(RequestContext context, Guid[] documentIds)
 		{
-			var msg = CreateRequestMessage(HttpMethod.Delete, _ppdfBase.MakeRelative("doc/BulkDelete"), context, documentIds);
-			return msg;
+			return CreateRequestMessage(HttpMethod.Delete, _ppdfBase.MakeRelative("doc/BulkDelete"), context, documentIds);
 		}
 
 		#endregion Public Methods
