@@ -9,13 +9,13 @@ namespace Brisalia.ppdf.Contracts
 
         public ResponseResponse(
             string serverHash,
-            Session aipSession,
+            Session apiSession,
             IEnumerable<Account> accounts,
             UserInfo userInfo,
             bool enforce2FA)
         {
             ServerHash = serverHash;
-            ApiSession = aipSession;
+            ApiSession = apiSession;
             Accounts = accounts;
             User = userInfo;
             Enforce2FA = enforce2FA;
