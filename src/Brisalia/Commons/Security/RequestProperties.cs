@@ -1,6 +1,6 @@
 namespace Brisalia.Commons.Security
 {
-    public static class RequestProperies
+    public static class RequestProperties
     {
         public const string AuthenticationTokenKey = "Brisalia_AuthenticationToken";
     }
