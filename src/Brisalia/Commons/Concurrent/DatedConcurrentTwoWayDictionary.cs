@@ -57,11 +57,11 @@ namespace Brisalia.Commons.Concurrent
 			return _dictR.TryGetValue(value, out key);
 		}
 
-		public void Clean(TimeSpan olderThen)
+		public void Clean(TimeSpan olderThan)
 		{
 			foreach (var _occasion in _dated)
 			{
-				if (DateTime.UtcNow - _occasion.Value > olderThen)
+				if (DateTime.UtcNow - _occasion.Value > olderThan)
 				{
 					TryRemoveByKey(_occasion.Key);
 				}
