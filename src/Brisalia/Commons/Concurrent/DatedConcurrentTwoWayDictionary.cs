@@ -59,11 +59,11 @@ namespace Brisalia.Commons.Concurrent
 
 		public void Clean(TimeSpan olderThan)
 		{
-			foreach (var _occasion in _dated)
+			foreach (var entry in _dated)
 			{
-				if (DateTime.UtcNow - _occasion.Value > olderThan)
+				if (DateTime.UtcNow - entry.Value > olderThan)
 				{
-					TryRemoveByKey(_occasion.Key);
+					TryRemoveByKey(entry.Key);
 				}
 			}
 		}
