@@ -92,10 +92,10 @@ namespace Brisalia.Commons.Security
                 return true;
             }
 
-            var childPart = urlPattern.Substring(1, closingBracketPos - 1).Split('|');
+            var methods = urlPattern.Substring(1, closingBracketPos - 1).Split('|');
             urlPattern = urlPattern.Substring(closingBracketPos + 1).Trim();
 
-            return childPart.Any(m => m.Trim().Equals(method, StringComparison.InvariantCultureIgnoreCase));
+            return methods.Any(m => m.Trim().Equals(method, StringComparison.InvariantCultureIgnoreCase));
         }
     }
 }
