@@ -77,7 +77,7 @@ namespace Brisalia.Commons.Concurrent
 			try
 			{
 				//parseResult not checked - exception is good too, every file can be anything
-				var seq = long.TryParse(fileName.Substring(0, fileName.IndexOf('_')), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out long sq);
+				var parseResult = long.TryParse(fileName.Substring(0, fileName.IndexOf('_')), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out long sq);
 				return sq;
 			}
 			catch
