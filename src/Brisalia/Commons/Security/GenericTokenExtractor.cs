@@ -28,7 +28,7 @@ namespace Brisalia.Commons.Security
 
             try
             {
-                return (IAuthenticationToken) mappedKeys.ToObject<AuthenticationTokenT>();
+                return mappedKeys.ToObject<AuthenticationTokenT>();
             }
             catch (Exception e)
             {
