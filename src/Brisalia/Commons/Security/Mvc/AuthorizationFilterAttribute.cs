@@ -56,29 +56,29 @@ namespace Brisalia.Commons.Security.Mvc
             }
         }
 
-        protected virtual AuthorizationRequest CreateAuthorizationRequest(HttpContextBase request)
+        protected virtual AuthorizationRequest CreateAuthorizationRequest(HttpContextBase context)
         {
-            var referrer = request.Request.UrlReferrer;
+            var referrer = context.Request.UrlReferrer;
             string host = null;
             if (referrer != null)
             {
                 host = referrer.Host;
             }
 
-            return new AuthorizationRequest(AppIdProvider.AppId, request.Request.Url.AbsolutePath,
-              request.Request.HttpMethod, host);
+            return new AuthorizationRequest(AppIdProvider.AppId, context.Request.Url.AbsolutePath,
+              context.Request.HttpMethod, host);
         }
 
-        private ActionResult CreateUnauthorizedResponse(HttpContextBase request,
+        private ActionResult CreateUnauthorizedResponse(HttpContextBase context,
           AuthorizationRequest authorizationRequest)
         {
-            return AuthorizationResponseFactory.CreateUnauthorizedResponse(request, authorizationRequest);
+            return AuthorizationResponseFactory.CreateUnauthorizedResponse(context, authorizationRequest);
         }
 
-        private ActionResult CreateForbiddenResponse(HttpContextBase request,
+        private ActionResult CreateForbiddenResponse(HttpContextBase context,
           AuthorizationRequest authorizationRequest, string message)
         {
-            return AuthorizationResponseFactory.CreateForbiddenResponse(request, authorizationRequest, message);
+            return AuthorizationResponseFactory.CreateForbiddenResponse(context, authorizationRequest, message);
         }
 
         public void OnException(ExceptionContext filterContext)
