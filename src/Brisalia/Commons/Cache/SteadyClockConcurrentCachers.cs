@@ -1,5 +1,0 @@
-using Brisalia.Commons.SteadyClock;
-
-namespace Brisalia.Commons.Cache
-{
-}

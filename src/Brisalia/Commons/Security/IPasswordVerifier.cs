@@ -1,3 +1,0 @@
-namespace Brisalia.Commons.Security
-{
-}
