@@ -39,7 +39,7 @@ namespace Brisalia.Examples.Web
                 config.MessageHandlers.Add(new TokenExtractorMessageHandler(new GenericTokenExtractor<ApiKeyToken>(new Dictionary<string, string> { { "X-Api-Key", "ApiKey" } })));
                 config.MessageHandlers.Add(new AuthenticationMessageHandler(principalFactory));
                 config.MessageHandlers.Add(new AuthorizationMessageHandler(new RuleRequestAuthorizator(), new DefaultAppIdProvider("example")));
-                config.Filters.Add(new GlobalExeptionHandlerAttribute { GlobalExceptionHandler = GlobalExceptionHandler, ErrorProcessor = new ActionErrorProcessor() });
+                config.Filters.Add(new GlobalExceptionHandlerAttribute { GlobalExceptionHandler = GlobalExceptionHandler, ErrorProcessor = new ActionErrorProcessor() });
                 config.Services.Replace(typeof(IHttpControllerActivator), new ExampleControllerActivator(config.Services.GetHttpControllerActivator()));
             });
 

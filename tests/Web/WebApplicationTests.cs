@@ -107,7 +107,7 @@ namespace Brisalia.Tests.Web
             exceptionHandler.InstallHttpResponseExceptionInfoProvider();
             var config = new HttpConfiguration();
             config.Routes.MapHttpRoute("api", "api/{controller}/{id}");
-            config.Filters.Add(new GlobalExeptionHandlerAttribute { GlobalExceptionHandler = exceptionHandler, ErrorProcessor = new ActionErrorProcessor() });
+            config.Filters.Add(new GlobalExceptionHandlerAttribute { GlobalExceptionHandler = exceptionHandler, ErrorProcessor = new ActionErrorProcessor() });
 
             var response = await new HttpClient(new HttpServer(config)).GetAsync("http://localhost/api/failing/7");
 

@@ -8,7 +8,7 @@ using Brisalia.Commons.Web.Universal;
 
 namespace Brisalia.Commons.Web
 {
-    public class GlobalExeptionHandlerAttribute : ActionFilterAttribute
+    public class GlobalExceptionHandlerAttribute : ActionFilterAttribute
     {
         public IGlobalExceptionHandler GlobalExceptionHandler { get; set; }
         public IActionErrorProcessor ErrorProcessor { get; set; }
