@@ -1,5 +1,0 @@
-using System.Web;
-
-namespace Brisalia.Commons.Web.Universal
-{
-}
