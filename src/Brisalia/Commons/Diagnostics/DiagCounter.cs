@@ -89,7 +89,7 @@ namespace Brisalia.Commons.Diagnostics
             }
         }
 
-        public static String FormatCounters(Counter[] counters, List<Error> lastErros)
+        public static String FormatCounters(Counter[] counters, List<Error> lastErrors)
         {
             var sb = new StringBuilder(1000);
             int maxName = Enum.GetNames(typeof(EnumT)).Select(name => name.Length).Max();
@@ -113,14 +113,14 @@ namespace Brisalia.Commons.Diagnostics
                 }
             }
 
-            if (lastErros.Count == 0)
+            if (lastErrors.Count == 0)
             {
                 sb.AppendLine("No errors.");
             }
             else
             {
-                sb.AppendFormat("Last {0} errors:\n", lastErros.Count);
-                foreach (var error in lastErros)
+                sb.AppendFormat("Last {0} errors:\n", lastErrors.Count);
+                foreach (var error in lastErrors)
                 {
                     sb.AppendFormat("{0:o} - {1}\n", error.Time, error.Message);
                 }
