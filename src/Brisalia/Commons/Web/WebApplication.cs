@@ -61,13 +61,13 @@ namespace Brisalia.Commons.Web
 
             return new SmtpEmailSender(() =>
             {
-                var smtClient = emailConfiguration.GetSmtpClient();
+                var smtpClient = emailConfiguration.GetSmtpClient();
                 if (emailConfiguration.From != null)
                 {
                     ((SmtpEmailSender)EmailSender).EmailSenderFromAddress = emailConfiguration.From;
                 }
 
-                return smtClient;
+                return smtpClient;
             });
         }
 
