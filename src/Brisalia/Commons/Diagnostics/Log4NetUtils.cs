@@ -54,19 +54,19 @@ namespace Brisalia.Commons.Diagnostics
 
         private static void ReleaseLockStream(object stream)
         {
-            var AcquireLock = stream.GetType().GetMethod("ReleaseLock");
-            AcquireLock.Invoke(stream, new object[0]);
+            var releaseLock = stream.GetType().GetMethod("ReleaseLock");
+            releaseLock.Invoke(stream, new object[0]);
         }
         
         // gives up after about a second: a file that the locking model cannot open stays unflushed
         private static bool LockStream(object stream)
         {
-            var AcquireLock = stream.GetType().GetMethod("AcquireLock");
+            var acquireLock = stream.GetType().GetMethod("AcquireLock");
             bool locked;
             var tries = 100;
             do
             {
-                locked = (bool) AcquireLock.Invoke(stream, new object[0]);
+                locked = (bool) acquireLock.Invoke(stream, new object[0]);
                 if (!locked)
                 {
                     Thread.Sleep(10);
