@@ -26,8 +26,8 @@ namespace Brisalia.Commons.Web
         {
             if (request.Properties.ContainsKey(HTTP_CONTEXT_KEY))
             {
-                var request1 = ((HttpContextBase) request.Properties[HTTP_CONTEXT_KEY]).Request;
-                return GetClientIp(request1);
+                var httpRequest = ((HttpContextBase) request.Properties[HTTP_CONTEXT_KEY]).Request;
+                return GetClientIp(httpRequest);
             }
             if (request.Properties.ContainsKey(REMOTE_END_POINT_KEY))
             {
