@@ -144,16 +144,16 @@ namespace Brisalia.Commons.Diagnostics.Aspects
         {
             using (var writer = new StringWriter())
             {
-                var first = false;
+                var afterFirst = false;
                 foreach (Object obj in arguments)
                 {
-                    if (first)
+                    if (afterFirst)
                     {
                         writer.Write(", ");
                     }
                     else
                     {
-                        first = true;
+                        afterFirst = true;
                     }
 
                     FormatObject(writer, obj);
