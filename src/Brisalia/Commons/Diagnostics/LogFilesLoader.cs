@@ -40,11 +40,10 @@ namespace Brisalia.Commons.Diagnostics
         public String GetFilePathFromGroup(string groupName)
         {
             // the group is the file name up to its last '-', as LoadGroupNames reads it
-            var filePath = Directory.GetFiles(_logLibraryUtils.GetFolderPath())
+            return Directory.GetFiles(_logLibraryUtils.GetFolderPath())
                 .Where(x => Path.GetFileName(x).StartsWith(groupName) && Path.GetFileNameWithoutExtension(x).LastIndexOf('-') == groupName.Length && Path.GetExtension(x) == ".log")
                 .OrderBy(x => x, StringComparer.OrdinalIgnoreCase)
                 .LastOrDefault();
-            return filePath;
         }
     }
 }
