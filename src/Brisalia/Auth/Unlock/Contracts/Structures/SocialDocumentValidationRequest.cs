@@ -13,6 +13,6 @@ namespace Brisalia.Auth.Unlock.Contracts.Structures
         [Key(2)]
         public UserClientMetadata UserClient { get; set; }
         [Key(3)]
-        public DateTime? DocumentDelitionDate { get; set; }
+        public DateTime? DocumentDeletionDate { get; set; }
     }
 }
