@@ -85,9 +85,9 @@ namespace Brisalia.Auth.Unlock.Contracts.Structures
         [Key(4)]
         public List<KeyValuePair<Guid, AccountProduct>> AccountProducts { get; set; }
         [Key(5)]
-        public List<KeyValuePair<Guid, SsoLiteMode>> SSOLiteModeAdderOrChanged { get; set; }
+        public List<KeyValuePair<Guid, SsoLiteMode>> SSOLiteModeAddedOrChanged { get; set; }
         [Key(6)]
-        public List<KeyValuePair<Guid, string>> TimeZoneAdderOrChanged { get; set; }
+        public List<KeyValuePair<Guid, string>> TimeZoneAddedOrChanged { get; set; }
         [Key(7)]
         public List<KeyValuePair<Guid, int>> ForceUserPwdResetDaysAddedOrChanged { get; set; }
         [Key(8)]
