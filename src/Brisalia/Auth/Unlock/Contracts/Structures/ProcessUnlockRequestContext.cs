@@ -18,7 +18,7 @@ namespace Brisalia.Auth.Unlock.Contracts.Structures
         public IReadOnlyList<GroupInfo> AnnotationViews { get; set; }
         public List<KeyValuePair<string, object>> TracingData { get; set; }
         public TracingLevel TracingLevel { get; set; }
-        public void AddCustomWatermakToken(string token, string value)
+        public void AddCustomWatermarkToken(string token, string value)
         {
             if (this.CustomWatermarkTokens == null)
             {
