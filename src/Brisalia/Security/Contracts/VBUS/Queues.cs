@@ -2,6 +2,6 @@ namespace Brisalia.Security.Contracts.VBUS
 {
     public static class Queues
     {
-        public const string AnaliticEvents = "AnaliticEvents";
+        public const string AnalyticEvents = "AnaliticEvents";
     }
 }
