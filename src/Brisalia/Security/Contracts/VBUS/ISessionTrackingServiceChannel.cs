@@ -6,6 +6,6 @@ namespace Brisalia.Security.Contracts.VBUS
     [VBusPublishInterfaceAttribute]
     public interface ISessionTrackingServiceChannel
     {
-        void PublishRequest(Brisalia.Security.Contracts.VBUS.SessionTrackingService.SessionRequest setting);
+        void PublishRequest(Brisalia.Security.Contracts.VBUS.SessionTrackingService.SessionRequest request);
     }
 }

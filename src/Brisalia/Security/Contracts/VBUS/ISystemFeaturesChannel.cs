@@ -7,6 +7,6 @@ namespace Brisalia.Security.Contracts.VBUS
     public interface ISystemFeaturesChannel
     {
         [VBusStickyAttribute]
-        void Changed(SystemFeatures account);
+        void Changed(SystemFeatures systemFeatures);
     }
 }
