@@ -3,7 +3,7 @@ namespace Brisalia.WebViewer.Contracts
     using System;
     using System.Collections.Generic;
 
-    public class DocumentConvertionStatus
+    public class DocumentConversionStatus
     {
         public string DocAlias
         {
@@ -20,7 +20,7 @@ namespace Brisalia.WebViewer.Contracts
             get; set;
         }
 
-        public DocConvertionStatusType Status
+        public DocConversionStatusType Status
         {
             get; set;
         }
@@ -36,7 +36,7 @@ namespace Brisalia.WebViewer.Contracts
         }
     }
 
-    public enum DocConvertionStatusType
+    public enum DocConversionStatusType
     {
         Queued,
         InProgerss,
